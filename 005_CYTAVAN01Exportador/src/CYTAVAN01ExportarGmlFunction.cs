@@ -676,9 +676,6 @@ namespace CYTAVAN01Exportador
             }
             fs.Close();
 
-            //- guardamos el XmlDocument
-            document.Save(w);
-
             if (trackcancel.Continue())
             {
                 if (this.todoOK)
@@ -1232,7 +1229,7 @@ namespace CYTAVAN01Exportador
                                     System.GC.WaitForPendingFinalizers();
                                     System.GC.Collect();
                                     // Cerramos el cursor 
-                                    Marshal.ReleaseComObject(pFeatureCursor);
+                                    if (Marshal.IsComObject(pFeatureCursor)) Marshal.ReleaseComObject(pFeatureCursor);
                                     pFeatureCursor = null;
                                     pCur = null;
                                     pFeature = null;
@@ -1280,7 +1277,7 @@ namespace CYTAVAN01Exportador
                                     }
 
                                     // liberamos
-                                    Marshal.ReleaseComObject(pFeatureCursor);
+                                    if (Marshal.IsComObject(pFeatureCursor)) Marshal.ReleaseComObject(pFeatureCursor);
 
                                     // Creamos un envelope y 
                                     envelopInterno = new GisSharpBlog.NetTopologySuite.Geometries.GeometryCollection(geomArray);

@@ -17,7 +17,7 @@ using ESRI.ArcGIS.DataSourcesGDB;
 using ESRI.ArcGIS.ConversionTools;
 using ESRI.ArcGIS.DataManagementTools;
 
-using CYTAVAN02Importador.Utilidades;
+using CYTAVAN01Exportador.Utilidades;
 
 #endregion
 
@@ -1034,7 +1034,7 @@ namespace CYTAVAN02Importador
                     case esriWorkspaceType.esriLocalDatabaseWorkspace:
                         break;
                     case esriWorkspaceType.esriRemoteDatabaseWorkspace:
-                        LicenseInitializer licenseInit_3 = new CYTAVAN02Importador.LicenseInitializer();
+                        CYTAVAN01Exportador.LicenseInitializer licenseInit_3 = new CYTAVAN01Exportador.LicenseInitializer();
                         if (!licenseInit_3.InitializeApplication(new esriLicenseProductCode[] { esriLicenseProductCode.esriLicenseProductCodeStandard, esriLicenseProductCode.esriLicenseProductCodeAdvanced }, new esriLicenseExtensionCode[] { }))
                         {
                             message.AddError(0, paramGPInput.DisplayName + ": No se dispone de licencia necesaria para exportar a este formato de almacenamiento.");
