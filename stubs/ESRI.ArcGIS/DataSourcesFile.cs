@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
-using System.Runtime.InteropServices;
 using System.Text.RegularExpressions;
 using System.Xml.Linq;
 using ESRI.ArcGIS.esriSystem;
@@ -166,7 +165,7 @@ namespace ESRI.ArcGIS.DataSourcesFile
     /// Una capa GML (FeatureCollection) como clase de entidades de solo lectura: los featureMember de
     /// su primer tipo de entidad (el nombre del elemento es el de la clase), la geometría leída con
     /// el GMLReader de NetTopologySuite, los demás hijos como campos de texto con su nombre completo,
-    /// más un campo gml_id (el gml:id o fid de la entidad, o vacío).
+    /// más un campo gml_id (el gml:id o fid de la entidad, o vacío). Su espacio de trabajo es su carpeta.
     /// </summary>
     internal static class LectorGml
     {
@@ -213,35 +212,7 @@ namespace ESRI.ArcGIS.DataSourcesFile
             }
             DataRow primera = datos.Select().FirstOrDefault(r => r["Shape"] != DBNull.Value);
             esriGeometryType forma = primera == null ? esriGeometryType.esriGeometryNull : Geometria.Tipo((NTS.Geometry)primera["Shape"]);
-            return new Tabla(datos, new EspacioGml(ruta), forma, new ReferenciaEspacial(epsg, null));
-        }
-    }
-
-    /// <summary>
-    /// El fichero GML como espacio de trabajo de solo lectura.
-    /// </summary>
-    internal class EspacioGml : Espacio
-    {
-        internal EspacioGml(string ruta) : base(ruta) { }
-
-        public override esriWorkspaceType Type { get { return esriWorkspaceType.esriFileSystemWorkspace; } }
-        protected override string NombreOid { get { return "OBJECTID"; } }
-        protected override string NombreForma { get { return "Shape"; } }
-
-        internal override Tabla Abrir(string nombre)
-        {
-            Tabla tabla = LectorGml.Leer(Ruta);
-            return tabla.Name == nombre ? tabla : null;
-        }
-
-        internal override void Guardar(Tabla tabla)
-        {
-            throw new COMException("La capa GML " + Ruta + " es de solo lectura");
-        }
-
-        internal override void Borrar(string nombre)
-        {
-            throw new COMException("La capa GML " + Ruta + " es de solo lectura");
+            return new Tabla(datos, new EspacioCarpeta(Path.GetDirectoryName(ruta)), forma, new ReferenciaEspacial(epsg, null));
         }
     }
 }

@@ -64,18 +64,22 @@ namespace Importador.Tests
         }
 
         [Fact]
-        public void EnUnaGeodatabaseLaClaseConservaLosNombresLargos()
+        public void EnUnaGeodatabaseYEnSusConjuntosLaClaseConservaLosNombresLargos()
         {
             string entrada = Datos.CarpetaNueva();
             string gdb = Datos.Ruta(Datos.CarpetaNueva(), "destino.gdb");
-            Directory.CreateDirectory(gdb);
+            Directory.CreateDirectory(Path.Combine(gdb, "red"));
 
             Importar(Tramos(entrada), gdb, new TrackCancelClass(), out _);
+            Importar(Tramos(entrada), Datos.Ruta(gdb, "red"), new TrackCancelClass(), out _);
 
-            DataTable clase = new DataTable();
-            clase.ReadXml(Path.Combine(gdb, "tramos.xml"));
-            Assert.Equal(new[] { "OBJECTID", "SHAPE", "descripcion_larga" }, clase.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
-            Assert.Equal(new[] { "Principal", "Ramal" }, clase.Rows.Cast<DataRow>().Select(r => r["descripcion_larga"]));
+            foreach (string clase in new[] { Path.Combine(gdb, "tramos.xml"), Path.Combine(gdb, "red", "tramos.xml") })
+            {
+                DataTable tabla = new DataTable();
+                tabla.ReadXml(clase);
+                Assert.Equal(new[] { "OBJECTID", "SHAPE", "descripcion_larga" }, tabla.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
+                Assert.Equal(new[] { "Principal", "Ramal" }, tabla.Rows.Cast<DataRow>().Select(r => r["descripcion_larga"]));
+            }
         }
 
         [Fact]
