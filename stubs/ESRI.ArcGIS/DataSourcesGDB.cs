@@ -101,7 +101,7 @@ namespace ESRI.ArcGIS.DataSourcesGDB
             datos.AcceptChanges();
             Tabla tabla = new Tabla(datos, this, (esriGeometryType)Convert.ToInt32(leida.ExtendedProperties["forma"]),
                 new ReferenciaEspacial(Convert.ToInt32(leida.ExtendedProperties["epsg"]), (string)leida.ExtendedProperties["prj"]));
-            if (!Ruta.TrimEnd('/', '\\').EndsWith(".gdb", StringComparison.OrdinalIgnoreCase))
+            if (EsConjunto(Ruta))
             {
                 tabla.Conjunto = new ConjuntoDatos(Name, new EspacioGdb(Path.GetDirectoryName(Ruta)));
             }

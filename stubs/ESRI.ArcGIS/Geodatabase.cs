@@ -653,6 +653,12 @@ namespace ESRI.ArcGIS.Geodatabase
             return ruta.IndexOf(".gdb", StringComparison.OrdinalIgnoreCase) != -1;
         }
 
+        /// <summary>Si la ruta es un conjunto de datos dentro de una geodatabase (no la geodatabase misma).</summary>
+        internal static bool EsConjunto(string ruta)
+        {
+            return EsGdb(ruta) && !ruta.TrimEnd('/', '\\').EndsWith(".gdb", StringComparison.OrdinalIgnoreCase);
+        }
+
         /// <summary>
         /// El espacio de trabajo de una ruta: una conexión .sde, una geodatabase (o un conjunto de
         /// datos dentro de ella) o una carpeta de shapefiles.

@@ -223,7 +223,7 @@ namespace ESRI.ArcGIS.Geoprocessing
 
         public IGPValue CreateValue(string text)
         {
-            return Espacio.EsGdb(text) && !text.TrimEnd('/', '\\').EndsWith(".gdb", StringComparison.OrdinalIgnoreCase) ? null : new ValorEspacio(text);
+            return Espacio.EsConjunto(text) ? null : new ValorEspacio(text);
         }
     }
 
@@ -413,7 +413,7 @@ namespace ESRI.ArcGIS.Geoprocessing
         public IDataset OpenDataset(IGPValue value)
         {
             string ruta = value.GetAsText().TrimEnd('/', '\\');
-            if (Espacio.EsGdb(ruta) && !ruta.EndsWith(".gdb", StringComparison.OrdinalIgnoreCase))
+            if (Espacio.EsConjunto(ruta))
             {
                 return new ConjuntoDatos(Path.GetFileName(ruta), Espacio.DeRuta(Path.GetDirectoryName(ruta)));
             }
