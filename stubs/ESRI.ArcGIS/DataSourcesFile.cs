@@ -32,7 +32,7 @@ namespace ESRI.ArcGIS.DataSourcesFile
 
     /// <summary>
     /// Carpeta de shapefiles: cada clase es un .shp con su .shx, .dbf y .prj; los nombres de campo
-    /// se cortan a 10 caracteres, como exige dBASE.
+    /// se cortan a 10 caracteres, como exige dBASE (el que ya esté tomado, ver Espacio.NombresCampos).
     /// </summary>
     internal class EspacioCarpeta : Espacio
     {

@@ -542,11 +542,11 @@ namespace ESRI.ArcGIS.Geodatabase
 
         /// <summary>
         /// Añade las filas de otra clase: la geometría y los campos del mismo nombre (el nombre que
-        /// tendrían en este espacio); los demás quedan vacíos.
+        /// tendrían en una clase nueva de este espacio); los demás quedan vacíos.
         /// </summary>
         internal void Anexar(Tabla origen, Func<NTS.Geometry, IEnumerable<NTS.Geometry>> partes)
         {
-            Espacio espacio = (Espacio)Espacio;
+            List<KeyValuePair<DataColumn, string>> campos = ((Espacio)Espacio).NombresCampos(origen);
             foreach (DataRow registro in origen.Datos.Select())
             {
                 NTS.Geometry geometria = registro[origen.ShapeFieldName] as NTS.Geometry;
@@ -554,12 +554,12 @@ namespace ESRI.ArcGIS.Geodatabase
                 {
                     DataRow nuevo = Datos.NewRow();
                     nuevo[ShapeFieldName] = (object)parte ?? DBNull.Value;
-                    foreach (DataColumn columna in origen.Datos.Columns)
+                    foreach (KeyValuePair<DataColumn, string> campo in campos)
                     {
-                        DataColumn destino = Datos.Columns[espacio.NombreCampo(columna.ColumnName)];
-                        if (destino != null && !destino.AutoIncrement && destino.DataType != typeof(NTS.Geometry) && registro[columna] != DBNull.Value)
+                        DataColumn destino = Datos.Columns[campo.Value];
+                        if (destino != null && !destino.AutoIncrement && destino.DataType != typeof(NTS.Geometry) && registro[campo.Key] != DBNull.Value)
                         {
-                            nuevo[destino] = Convert.ChangeType(registro[columna], destino.DataType, System.Globalization.CultureInfo.InvariantCulture);
+                            nuevo[destino] = Convert.ChangeType(registro[campo.Key], destino.DataType, System.Globalization.CultureInfo.InvariantCulture);
                         }
                     }
                     Datos.Rows.Add(nuevo);
@@ -638,14 +638,37 @@ namespace ESRI.ArcGIS.Geodatabase
             oid.AutoIncrement = true;
             oid.AutoIncrementSeed = 1;
             datos.Columns.Add(NombreForma, typeof(NTS.Geometry));
+            foreach (KeyValuePair<DataColumn, string> campo in NombresCampos(modelo))
+            {
+                datos.Columns.Add(campo.Value, campo.Key.DataType);
+            }
+            return new Tabla(datos, this, forma, modelo.Referencia);
+        }
+
+        /// <summary>
+        /// Los campos de atributos de una clase, en su orden, con el nombre que toman en una clase nueva
+        /// de este espacio: el de NombreCampo o, si ya está tomado, sus 8 primeros caracteres seguidos
+        /// de _1, _2, … (el primero libre).
+        /// </summary>
+        internal List<KeyValuePair<DataColumn, string>> NombresCampos(Tabla modelo)
+        {
+            List<KeyValuePair<DataColumn, string>> campos = new List<KeyValuePair<DataColumn, string>>();
+            HashSet<string> tomados = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
             foreach (DataColumn columna in modelo.Datos.Columns)
             {
                 if (!columna.AutoIncrement && columna.DataType != typeof(NTS.Geometry))
                 {
-                    datos.Columns.Add(NombreCampo(columna.ColumnName), columna.DataType);
+                    string corto = NombreCampo(columna.ColumnName);
+                    string nombre = corto;
+                    for (int n = 1; tomados.Contains(nombre); n++)
+                    {
+                        nombre = corto.Substring(0, Math.Min(8, corto.Length)) + "_" + n;
+                    }
+                    tomados.Add(nombre);
+                    campos.Add(new KeyValuePair<DataColumn, string>(columna, nombre));
                 }
             }
-            return new Tabla(datos, this, forma, modelo.Referencia);
+            return campos;
         }
 
         internal static bool EsGdb(string ruta)

@@ -60,7 +60,13 @@ namespace ESRI.ArcGIS.Geometry
     {
         public object CreateWkbVariantFromGeometry(IGeometry inGeometry)
         {
-            return new NetTopologySuite.IO.WKBWriter().Write(((Geometria)inGeometry).Base);
+            // Un polígono o una polilínea de una sola parte es un Polygon o un LineString; solo los de varias partes son Multi*.
+            NTS.Geometry geometria = ((Geometria)inGeometry).Base;
+            if ((geometria is NTS.MultiPolygon || geometria is NTS.MultiLineString) && geometria.NumGeometries == 1)
+            {
+                geometria = geometria.GetGeometryN(0);
+            }
+            return new NetTopologySuite.IO.WKBWriter().Write(geometria);
         }
     }
 

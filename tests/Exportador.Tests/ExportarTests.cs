@@ -37,7 +37,7 @@ namespace Exportador.Tests
         {
             string carpeta = Datos.CarpetaNueva();
             string parcelas = Datos.Shapefile(carpeta, "parcelas", Prj,
-                ("POLYGON ((0 0, 10 0, 10 10, 0 10, 0 0))", Datos.Atributos(("codigo", 1), ("nombre", "Norte"))),
+                ("MULTIPOLYGON (((0 0, 10 0, 10 10, 0 10, 0 0)), ((0 20, 1 20, 1 21, 0 21, 0 20)))", Datos.Atributos(("codigo", 1), ("nombre", "Norte"))),
                 ("POLYGON ((20 20, 30 20, 30 30, 20 30, 20 20))", Datos.Atributos(("codigo", 2), ("nombre", "Sur"))));
             string valvulas = Datos.Shapefile(carpeta, "valvulas", Prj,
                 ("POINT (-5 40)", Datos.Atributos(("diametro", 150.5))));
@@ -58,7 +58,9 @@ namespace Exportador.Tests
             Assert.Equal(new[] { "parcelas", "parcelas", "valvulas" }, entidades.Select(e => e.Name.LocalName));
             Assert.Equal(new[] { "the_geom", "nombre", "codigo" }, entidades[0].Elements().Select(e => e.Name.LocalName));
             Assert.Equal("Sur", (string)entidades[1].Element(App + "nombre"));
+            Assert.Equal(2, entidades[0].Element(App + "the_geom").Element(Gml + "MultiPolygon").Elements(Gml + "polygonMember").Count());
             XElement poligono = entidades[1].Element(App + "the_geom").Elements().Single();
+            Assert.Equal(Gml + "Polygon", poligono.Name);
             Assert.Equal("EPSG:25830", (string)poligono.Attribute("srsName"));
             Assert.Contains("20,20 20,30 30,30 30,20 20,20", poligono.Value);
             Assert.Equal("150.5", (string)entidades[2].Element(App + "diametro"));
@@ -77,10 +79,11 @@ namespace Exportador.Tests
             File.WriteAllText(tramos,
                 "<gml:FeatureCollection xmlns:gml=\"http://www.opengis.net/gml\" xmlns:app=\"http://www.valvator.es/gml\" xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\">" +
                 "<gml:featureMember><app:tramos gml:id=\"t1\"><app:the_geom><gml:LineString srsName=\"EPSG:25830\"><gml:coordinates>0,0 5,5</gml:coordinates></gml:LineString></app:the_geom>" +
-                "<app:descripcion_larga>Tramo principal</app:descripcion_larga><app:observaciones>   </app:observaciones><app:material xsi:nil=\"true\"/></app:tramos></gml:featureMember>" +
+                "<app:descripcion_larga>Tramo principal</app:descripcion_larga><app:observaciones>   </app:observaciones><app:material xsi:nil=\"true\"/><app:direccion_calle>Mayor</app:direccion_calle><app:direccion_numero>3</app:direccion_numero></app:tramos></gml:featureMember>" +
                 "</gml:FeatureCollection>");
             string xsd = Xsd(entrada, Tipo("tramos", "<xs:element name=\"descripcion_larga\" type=\"xs:string\"/>",
-                "<xs:element name=\"observaciones\" type=\"xs:string\" nillable=\"true\"/>", "<xs:element name=\"material\" type=\"xs:string\" nillable=\"true\"/>"));
+                "<xs:element name=\"observaciones\" type=\"xs:string\" nillable=\"true\"/>", "<xs:element name=\"material\" type=\"xs:string\" nillable=\"true\"/>",
+                "<xs:element name=\"direccion_calle\" type=\"xs:string\"/>", "<xs:element name=\"direccion_numero\" type=\"xs:string\"/>"));
             string gml = Datos.Ruta(salida, "tramos-salida.gml");
             CYTAVAN01ExportarGmlFunction funcion = new CYTAVAN01ExportarGmlFunction();
             IGPMessages mensajes = new GPMessagesClass();
@@ -88,8 +91,9 @@ namespace Exportador.Tests
             funcion.Execute(Datos.Parametros(funcion, tramos, xsd, gml), new TrackCancelClass(), null, mensajes);
 
             XElement tramo = XDocument.Load(gml).Root.Element(Gml + "featureMember").Element(App + "tramos");
-            Assert.Equal(new[] { "the_geom", "descripcion_larga", "observaciones", "material" }, tramo.Elements().Select(e => e.Name.LocalName));
-            Assert.Equal("Tramo principal", (string)tramo.Element(App + "descripcion_larga"));
+            Assert.Equal(new[] { "the_geom", "descripcion_larga", "observaciones", "material", "direccion_calle", "direccion_numero" }, tramo.Elements().Select(e => e.Name.LocalName));
+            Assert.NotNull(tramo.Element(App + "the_geom").Element(Gml + "LineString"));
+            Assert.Equal(new[] { "Tramo principal", "Mayor", "3" }, new[] { "descripcion_larga", "direccion_calle", "direccion_numero" }.Select(c => (string)tramo.Element(App + c)));
             XNamespace xsi = "http://www.w3.org/2001/XMLSchema-instance";
             Assert.Equal(new[] { "true", "true" }, new[] { "observaciones", "material" }.Select(c => (string)tramo.Element(App + c).Attribute(xsi + "nil")));
             Assert.True(File.Exists(Path.Combine(salida, "valvator.xsd")));

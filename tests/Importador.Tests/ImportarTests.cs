@@ -27,8 +27,14 @@ namespace Importador.Tests
         private static string Tramos(string carpeta)
         {
             return Gml(carpeta, "tramos",
-                "<app:the_geom><gml:LineString srsName=\"EPSG:25830\"><gml:coordinates>0,0 5,5</gml:coordinates></gml:LineString></app:the_geom><app:descripcion_larga>Principal</app:descripcion_larga>",
-                "<app:the_geom><gml:LineString srsName=\"EPSG:25830\"><gml:coordinates>5,5 9,0</gml:coordinates></gml:LineString></app:the_geom><app:descripcion_larga>Ramal</app:descripcion_larga>");
+                "<app:the_geom><gml:LineString srsName=\"EPSG:25830\"><gml:coordinates>0,0 5,5</gml:coordinates></gml:LineString></app:the_geom><app:descripcion_larga>Principal</app:descripcion_larga>" + Direccion("Mayor", "3"),
+                "<app:the_geom><gml:LineString srsName=\"EPSG:25830\"><gml:coordinates>5,5 9,0</gml:coordinates></gml:LineString></app:the_geom><app:descripcion_larga>Ramal</app:descripcion_larga>" + Direccion("Real", "7"));
+        }
+
+        /// <summary>Dos campos cuyos nombres comparten sus 10 primeros caracteres.</summary>
+        private static string Direccion(string calle, string numero)
+        {
+            return "<app:direccion_calle>" + calle + "</app:direccion_calle><app:direccion_numero>" + numero + "</app:direccion_numero>";
         }
 
         private static IGPMessages Importar(string capas, string destino, ITrackCancel seguimiento, out IArray parametros)
@@ -53,14 +59,17 @@ namespace Importador.Tests
             Assert.Equal(Datos.Ruta(destino, "tramos.shp"), ((IGPParameter)parametros.get_Element(2)).Value.GetAsText());
             Feature[] leidas = NetTopologySuite.IO.Esri.Shapefile.ReadAllFeatures(Path.Combine(destino, "tramos.shp"));
             Assert.Equal(new[] { "Principal", "Ramal" }, leidas.Select(f => f.Attributes["descripcio"]));
+            Assert.Equal(new[] { "Mayor", "Real" }, leidas.Select(f => f.Attributes["direccion_"]));
+            Assert.Equal(new[] { "3", "7" }, leidas.Select(f => f.Attributes["direccio_1"]));
             Assert.DoesNotContain("gml_id", leidas[0].Attributes.GetNames());
             Assert.Equal(new Coordinate(9, 0), leidas[1].Geometry.Coordinates.Last());
 
             IGPMessages mensajes = Importar(tramos, destino, new TrackCancelClass(), out parametros);
 
             Assert.Contains("La capa ya existe en el destino: se añaden sus entidades.", Datos.Mensajes(mensajes));
-            Assert.Equal(new[] { "Principal", "Ramal", "Principal", "Ramal" },
-                NetTopologySuite.IO.Esri.Shapefile.ReadAllFeatures(Path.Combine(destino, "tramos.shp")).Select(f => f.Attributes["descripcio"]));
+            leidas = NetTopologySuite.IO.Esri.Shapefile.ReadAllFeatures(Path.Combine(destino, "tramos.shp"));
+            Assert.Equal(new[] { "Principal", "Ramal", "Principal", "Ramal" }, leidas.Select(f => f.Attributes["descripcio"]));
+            Assert.Equal(new[] { "3", "7", "3", "7" }, leidas.Select(f => f.Attributes["direccio_1"]));
         }
 
         [Fact]
@@ -77,7 +86,7 @@ namespace Importador.Tests
             {
                 DataTable tabla = new DataTable();
                 tabla.ReadXml(clase);
-                Assert.Equal(new[] { "OBJECTID", "SHAPE", "descripcion_larga" }, tabla.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
+                Assert.Equal(new[] { "OBJECTID", "SHAPE", "descripcion_larga", "direccion_calle", "direccion_numero" }, tabla.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
                 Assert.Equal(new[] { "Principal", "Ramal" }, tabla.Rows.Cast<DataRow>().Select(r => r["descripcion_larga"]));
             }
         }
