@@ -1,6 +1,8 @@
 using System;
 using System.Text;
+using System.Runtime.InteropServices;
 using ESRI.ArcGIS.Geodatabase;
+using RenmeVel.DAO.Utilidades;
 using RenmeVel.Negocio;
 using RenmeVel.Utilidades;
 using ESRI.ArcGIS.ArcMapUI;
@@ -116,6 +118,7 @@ namespace RenmeVel.DAO
                 RenmeVel.Log.Logger.EscribirLog(System.DateTime.Now + "  -  " +
                     RenmeVel.Utilidades.IdiomaBD.RM.GetString("errorBD") +
                      ex.Message + RenmeVel.Utilidades.IdiomaBD.RM.GetString("asociarEle"));
+                Edicion.Deshacer(WkspcEdit, AbroEdicion, ref PCursor);
                 throw new ArgumentException(ex.Message);
             }//end-catch
         }//end-method
@@ -155,6 +158,7 @@ namespace RenmeVel.DAO
                         PRow.Delete();
 
                     }//end-if
+                    if (Marshal.IsComObject(PCursor)) Marshal.ReleaseComObject(PCursor);
                     PCursor = null;
 
                     WkspcEdit.StopEditOperation();
@@ -171,6 +175,7 @@ namespace RenmeVel.DAO
                 RenmeVel.Log.Logger.EscribirLog(System.DateTime.Now + "  -  " +
                     RenmeVel.Utilidades.IdiomaBD.RM.GetString("errorBD2") +
                      ex.Message + RenmeVel.Utilidades.IdiomaBD.RM.GetString("desasociarEle"));
+                Edicion.Deshacer(WkspcEdit, AbroEdicion, ref PCursor);
                 throw new ArgumentException(ex.Message);
             }//end-catch
         }//end-method
@@ -208,15 +213,15 @@ namespace RenmeVel.DAO
                         elementoIncidencia.ObjectId = int.Parse(PRow.get_Value(PRow.Fields.FindField("OBJECTID")).ToString(), System.Globalization.CultureInfo.InvariantCulture);
                         elementoIncidencia.IdInci = int.Parse(PRow.get_Value(PRow.Fields.FindField("ID_INCI")).ToString(), System.Globalization.CultureInfo.InvariantCulture);
                         elementoIncidencia.Capa = PRow.get_Value(PRow.Fields.FindField("CAPA")).ToString();
-                        // ID_ELEM is held as a double and parsed with the invariant culture, which
-                        // expects a dot decimal separator.
-                        elementoIncidencia.IdElem = double.Parse(PRow.get_Value(PRow.Fields.FindField("ID_ELEM")).ToString(), System.Globalization.CultureInfo.InvariantCulture);
+                        // ID_ELEM is held as a double and converted with the invariant culture.
+                        elementoIncidencia.IdElem = Convert.ToDouble(PRow.get_Value(PRow.Fields.FindField("ID_ELEM")), System.Globalization.CultureInfo.InvariantCulture);
 
                         listaElementosIncidencias.Add(elementoIncidencia);
                         
                         PRow = PCursor.NextRow();
                     }//end-while
 
+                    if (Marshal.IsComObject(PCursor)) Marshal.ReleaseComObject(PCursor);
                     PCursor = null;
                 }//end-if
 
@@ -227,6 +232,7 @@ namespace RenmeVel.DAO
                 RenmeVel.Log.Logger.EscribirLog(System.DateTime.Now + "  -  " +
                     RenmeVel.Utilidades.IdiomaBD.RM.GetString("errorBD3") +
                      ex.Message + RenmeVel.Utilidades.IdiomaBD.RM.GetString("consultar"));
+                Edicion.LiberarCursor(ref PCursor);
                 throw new ArgumentException(ex.Message);
             }//end-catch
         }//end-method
@@ -257,11 +263,12 @@ namespace RenmeVel.DAO
                         elementoIncidencia.ObjectId = int.Parse(PRow.get_Value(PRow.Fields.FindField("OBJECTID")).ToString(), System.Globalization.CultureInfo.InvariantCulture);
                         elementoIncidencia.IdInci = int.Parse(PRow.get_Value(PRow.Fields.FindField("ID_INCI")).ToString(), System.Globalization.CultureInfo.InvariantCulture);
                         elementoIncidencia.Capa = PRow.get_Value(PRow.Fields.FindField("CAPA")).ToString();
-                        elementoIncidencia.IdElem = double.Parse(PRow.get_Value(PRow.Fields.FindField("ID_ELEM")).ToString(), System.Globalization.CultureInfo.InvariantCulture);
+                        elementoIncidencia.IdElem = Convert.ToDouble(PRow.get_Value(PRow.Fields.FindField("ID_ELEM")), System.Globalization.CultureInfo.InvariantCulture);
 
 
                     }//end-if
 
+                    if (Marshal.IsComObject(PCursor)) Marshal.ReleaseComObject(PCursor);
                     PCursor = null;
 
 
@@ -274,6 +281,7 @@ namespace RenmeVel.DAO
                 RenmeVel.Log.Logger.EscribirLog(System.DateTime.Now + "  -  " +
                     RenmeVel.Utilidades.IdiomaBD.RM.GetString("errorBD3") +
                      ex.Message + RenmeVel.Utilidades.IdiomaBD.RM.GetString("consultar"));
+                Edicion.LiberarCursor(ref PCursor);
                 throw new ArgumentException(ex.Message);
             }//end-catch
         }//end-method
@@ -297,7 +305,7 @@ namespace RenmeVel.DAO
 
                     PQueryFilter = new QueryFilterClass
                     {
-                        WhereClause = "CAPA = '" + (capa ?? string.Empty).Replace("'", "''") + "' AND ID_ELEM = " + idElem.ToString()
+                        WhereClause = "CAPA = '" + (capa ?? string.Empty).Replace("'", "''") + "' AND ID_ELEM = " + idElem.ToString(System.Globalization.CultureInfo.InvariantCulture)
                     };
 
                     PCursor = PTable.Search(PQueryFilter, false);
@@ -310,13 +318,14 @@ namespace RenmeVel.DAO
                         elementoIncidencia.ObjectId = int.Parse(PRow.get_Value(PRow.Fields.FindField("OBJECTID")).ToString(), System.Globalization.CultureInfo.InvariantCulture);
                         elementoIncidencia.IdInci = int.Parse(PRow.get_Value(PRow.Fields.FindField("ID_INCI")).ToString(), System.Globalization.CultureInfo.InvariantCulture);
                         elementoIncidencia.Capa = PRow.get_Value(PRow.Fields.FindField("CAPA")).ToString();
-                        elementoIncidencia.IdElem = double.Parse(PRow.get_Value(PRow.Fields.FindField("ID_ELEM")).ToString(), System.Globalization.CultureInfo.InvariantCulture);
+                        elementoIncidencia.IdElem = Convert.ToDouble(PRow.get_Value(PRow.Fields.FindField("ID_ELEM")), System.Globalization.CultureInfo.InvariantCulture);
 
 
                         oListaElementos.Add(elementoIncidencia);
                         PRow = PCursor.NextRow();
                     }//end-while
 
+                    if (Marshal.IsComObject(PCursor)) Marshal.ReleaseComObject(PCursor);
                     PCursor = null;
                 }//end-if
 
@@ -328,6 +337,7 @@ namespace RenmeVel.DAO
                 RenmeVel.Log.Logger.EscribirLog(System.DateTime.Now + "  -  " +
                     RenmeVel.Utilidades.IdiomaBD.RM.GetString("errorBD4") +
                      ex.Message + RenmeVel.Utilidades.IdiomaBD.RM.GetString("consultarIn"));
+                Edicion.LiberarCursor(ref PCursor);
                 throw new ArgumentException(ex.Message);
             }//end-catch
         }//end-method
@@ -363,7 +373,7 @@ namespace RenmeVel.DAO
                         elementoIncidencia.ObjectId = int.Parse(PRow.get_Value(PRow.Fields.FindField("OBJECTID")).ToString(), System.Globalization.CultureInfo.InvariantCulture);
                         elementoIncidencia.IdInci = int.Parse(PRow.get_Value(PRow.Fields.FindField("ID_INCI")).ToString(), System.Globalization.CultureInfo.InvariantCulture);
                         elementoIncidencia.Capa = PRow.get_Value(PRow.Fields.FindField("CAPA")).ToString();
-                        elementoIncidencia.IdElem = double.Parse(PRow.get_Value(PRow.Fields.FindField("ID_ELEM")).ToString(), System.Globalization.CultureInfo.InvariantCulture);
+                        elementoIncidencia.IdElem = Convert.ToDouble(PRow.get_Value(PRow.Fields.FindField("ID_ELEM")), System.Globalization.CultureInfo.InvariantCulture);
 
 
                         listaElementosIncidencia.Add(elementoIncidencia);
@@ -371,6 +381,7 @@ namespace RenmeVel.DAO
                         PRow = PCursor.NextRow();
                     }//end-while
 
+                    if (Marshal.IsComObject(PCursor)) Marshal.ReleaseComObject(PCursor);
                     PCursor = null;
                 }//end-if
 
@@ -381,6 +392,7 @@ namespace RenmeVel.DAO
                 RenmeVel.Log.Logger.EscribirLog(System.DateTime.Now + "  -  " +
                     RenmeVel.Utilidades.IdiomaBD.RM.GetString("errorBD3") +
                      ex.Message + RenmeVel.Utilidades.IdiomaBD.RM.GetString("consultar"));
+                Edicion.LiberarCursor(ref PCursor);
                 throw new ArgumentException(ex.Message);
             }//end-catch
         }//end-method 

@@ -1,7 +1,9 @@
 using System;
 using System.Globalization;
 using System.Text;
+using System.Runtime.InteropServices;
 using ESRI.ArcGIS.Geodatabase;
+using RenmeVel.DAO.Utilidades;
 using RenmeVel.Negocio;
 using RenmeVel.Utilidades;
 using RenmeVel.Log;
@@ -133,6 +135,7 @@ namespace RenmeVel.DAO
                 // Logs with localized texts, then rethrows an ArgumentException that keeps only
                 // the message.
                 Logger.EscribirLog(DateTime.Now + "  -  " + IdiomaBD.RM.GetString("errorBD27") + ex.Message + IdiomaBD.RM.GetString("asociarEle"));
+                Edicion.Deshacer(WkspcEdit, AbroEdicion, ref PCursor);
                 throw new ArgumentException(ex.Message);
             }
         }
@@ -177,6 +180,7 @@ namespace RenmeVel.DAO
                     }
 
                     //Dissolve the cursor
+                    if (Marshal.IsComObject(PCursor)) Marshal.ReleaseComObject(PCursor);
                     PCursor = null;
 
                     WkspcEdit.StopEditOperation();
@@ -191,6 +195,7 @@ namespace RenmeVel.DAO
             catch (System.Exception ex)
             {
                 Logger.EscribirLog(DateTime.Now + "  -  " + IdiomaBD.RM.GetString("errorBD26") + ex.Message + IdiomaBD.RM.GetString("desasociarEle"));
+                Edicion.Deshacer(WkspcEdit, AbroEdicion, ref PCursor);
                 throw new ArgumentException(ex.Message);
             }
 
@@ -231,9 +236,9 @@ namespace RenmeVel.DAO
                             elementoSumiGest.ObjectId = Int32.Parse(PRow.get_Value(PRow.Fields.FindField("OBJECTID")).ToString(),CultureInfo.InvariantCulture);
                             elementoSumiGest.IdSumigest = Int32.Parse(PRow.get_Value(PRow.Fields.FindField("ID_SUMIGEST")).ToString(),CultureInfo.InvariantCulture);
                             elementoSumiGest.Capa = PRow.get_Value(PRow.Fields.FindField("CAPA")).ToString();
-                            // ID_ELEM is held as a double, so the value is parsed with invariant
-                            // rules. For example, 12.5 parses as twelve and a half.
-                            elementoSumiGest.IdElem = Double.Parse(PRow.get_Value(PRow.Fields.FindField("ID_ELEM")).ToString(),CultureInfo.InvariantCulture);
+                            // ID_ELEM is held as a double, so the value is converted with invariant
+                            // rules. For example, 12.5 stays twelve and a half.
+                            elementoSumiGest.IdElem = Convert.ToDouble(PRow.get_Value(PRow.Fields.FindField("ID_ELEM")),CultureInfo.InvariantCulture);
 
                             // Insert the element into collection
                             elementosSumiGest.Add(elementoSumiGest);
@@ -242,6 +247,7 @@ namespace RenmeVel.DAO
                         }
                     }
                     //Dissolve the cursor.
+                    if (Marshal.IsComObject(PCursor)) Marshal.ReleaseComObject(PCursor);
                     PCursor = null;
                 }
                 return elementosSumiGest;
@@ -250,6 +256,7 @@ namespace RenmeVel.DAO
             {
 
                 Logger.EscribirLog(DateTime.Now + "  -  " + IdiomaBD.RM.GetString("errorBD25") + ex.Message + IdiomaBD.RM.GetString("consultar"));
+                Edicion.LiberarCursor(ref PCursor);
                 throw new ArgumentException(ex.Message);
             }
         }
@@ -284,9 +291,10 @@ namespace RenmeVel.DAO
                         elementoSumiGest.ObjectId = Int32.Parse(PRow.get_Value(PRow.Fields.FindField("OBJECTID")).ToString(),CultureInfo.InvariantCulture);
                         elementoSumiGest.IdSumigest = Int32.Parse(PRow.get_Value(PRow.Fields.FindField("ID_SUMIGEST")).ToString(), CultureInfo.InvariantCulture);
                         elementoSumiGest.Capa = PRow.get_Value(PRow.Fields.FindField("CAPA")).ToString();
-                        elementoSumiGest.IdElem = Double.Parse(PRow.get_Value(PRow.Fields.FindField("ID_ELEM")).ToString(),CultureInfo.InvariantCulture);
+                        elementoSumiGest.IdElem = Convert.ToDouble(PRow.get_Value(PRow.Fields.FindField("ID_ELEM")),CultureInfo.InvariantCulture);
                     }
                     //Dissolve the cursor.
+                    if (Marshal.IsComObject(PCursor)) Marshal.ReleaseComObject(PCursor);
                     PCursor = null;
                 }
                 return elementoSumiGest;
@@ -295,13 +303,14 @@ namespace RenmeVel.DAO
             {
 
                 Logger.EscribirLog(DateTime.Now + "  -  " + IdiomaBD.RM.GetString("errorBD25") + ex.Message + IdiomaBD.RM.GetString("consultar"));
+                Edicion.LiberarCursor(ref PCursor);
                 throw new ArgumentException(ex.Message);
             }
         }
 
         /// <summary>
         /// Lists every link of one map feature. The layer name is quoted with its quotes doubled.
-        /// The id is appended with the default double-to-text conversion.
+        /// The id is appended as text in the invariant culture.
         /// </summary>
         public System.Collections.ObjectModel.Collection<ElementoSumiGest> ObtenerPorElemento(string capa, double idElem)
         {
@@ -315,7 +324,7 @@ namespace RenmeVel.DAO
 
                     //Create the query filter.
                     PQueryFilter = new QueryFilterClass();
-                    PQueryFilter.WhereClause = "CAPA = '" + EscaparComillas(capa) + "' AND ID_ELEM = " + idElem;
+                    PQueryFilter.WhereClause = "CAPA = '" + EscaparComillas(capa) + "' AND ID_ELEM = " + idElem.ToString(CultureInfo.InvariantCulture);
 
                     //Make the search.
                     PCursor = PTable.Search(PQueryFilter, false);
@@ -333,7 +342,7 @@ namespace RenmeVel.DAO
                             elementoSumiGest.ObjectId = Int32.Parse(PRow.get_Value(PRow.Fields.FindField("OBJECTID")).ToString(),CultureInfo.InvariantCulture);
                             elementoSumiGest.IdSumigest = Int32.Parse(PRow.get_Value(PRow.Fields.FindField("ID_SUMIGEST")).ToString(),CultureInfo.InvariantCulture);
                             elementoSumiGest.Capa = PRow.get_Value(PRow.Fields.FindField("CAPA")).ToString();
-                            elementoSumiGest.IdElem = Double.Parse(PRow.get_Value(PRow.Fields.FindField("ID_ELEM")).ToString(),CultureInfo.InvariantCulture);
+                            elementoSumiGest.IdElem = Convert.ToDouble(PRow.get_Value(PRow.Fields.FindField("ID_ELEM")),CultureInfo.InvariantCulture);
 
                             // Insert the element into collection
                             elementosSumiGest.Add(elementoSumiGest);
@@ -342,6 +351,7 @@ namespace RenmeVel.DAO
                         }
                     }
                     //Dissolve the cursor.
+                    if (Marshal.IsComObject(PCursor)) Marshal.ReleaseComObject(PCursor);
                     PCursor = null;
                 }
                 return elementosSumiGest;
@@ -349,6 +359,7 @@ namespace RenmeVel.DAO
             catch (Exception ex)
             {
                 Logger.EscribirLog(DateTime.Now + "  -  " + IdiomaBD.RM.GetString("errorBD24") + ex.Message + IdiomaBD.RM.GetString("conSumi"));
+                Edicion.LiberarCursor(ref PCursor);
                 throw new ArgumentException(ex.Message);
             }
         }
@@ -387,7 +398,7 @@ namespace RenmeVel.DAO
                             elementoSumiGest.ObjectId = Int32.Parse(PRow.get_Value(PRow.Fields.FindField("OBJECTID")).ToString(),CultureInfo.InvariantCulture);
                             elementoSumiGest.IdSumigest = Int32.Parse(PRow.get_Value(PRow.Fields.FindField("ID_SUMIGEST")).ToString(),CultureInfo.InvariantCulture);
                             elementoSumiGest.Capa = PRow.get_Value(PRow.Fields.FindField("CAPA")).ToString();
-                            elementoSumiGest.IdElem = Double.Parse(PRow.get_Value(PRow.Fields.FindField("ID_ELEM")).ToString(),CultureInfo.InvariantCulture);
+                            elementoSumiGest.IdElem = Convert.ToDouble(PRow.get_Value(PRow.Fields.FindField("ID_ELEM")),CultureInfo.InvariantCulture);
 
                             // Insert the element into collection
                             elementosSumiGest.Add(elementoSumiGest);
@@ -396,6 +407,7 @@ namespace RenmeVel.DAO
                         }
                     }
                     //Dissolve the cursor.
+                    if (Marshal.IsComObject(PCursor)) Marshal.ReleaseComObject(PCursor);
                     PCursor = null;
                 }
                 return elementosSumiGest;
@@ -404,6 +416,7 @@ namespace RenmeVel.DAO
             {
 
                 Logger.EscribirLog(DateTime.Now + "  -  " + IdiomaBD.RM.GetString("errorBD25") + ex.Message + IdiomaBD.RM.GetString("consultar"));
+                Edicion.LiberarCursor(ref PCursor);
                 throw new ArgumentException(ex.Message);
             }
         }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Globalization;
+using System.Runtime.InteropServices;
 
 using ESRI.ArcGIS.Geodatabase;
 using ESRI.ArcGIS.ArcMapUI;
@@ -8,6 +9,7 @@ using ESRI.ArcGIS.ArcMapUI;
 using RenmeVel.Negocio;
 using RenmeVel.Utilidades;
 using RenmeVel.Log;
+using RenmeVel.DAO.Utilidades;
 
 namespace RenmeVel.DAO
 {
@@ -88,9 +90,7 @@ namespace RenmeVel.DAO
                     //preparo fila en memoria
                     PRow = this.PTable.CreateRow();
 
-                    // OBJECTID is written from the Estado passed in, so the caller must supply the
-                    // identifier value.
-                    PRow.set_Value(PRow.Fields.FindField("OBJECTID"), estado.ObjectId);
+                    // OBJECTID lo asigna la geodatabase: no es editable
                     PRow.set_Value(PRow.Fields.FindField("DESCRIPCION"), estado.Descripcion);
 
                     //almacena cambios en la fila pero sin grabarla en la tabla todavia
@@ -108,9 +108,9 @@ namespace RenmeVel.DAO
             }
             catch (Exception ex)
             {                
-                // A failure leaves the edit operation, and any session opened here, still open.
                 Logger.EscribirLog(DateTime.Now + "  -  " +
                     IdiomaBD.RM.GetString("errorBD5") + ex.Message + IdiomaBD.RM.GetString("insertarEstado"));
+                Edicion.Deshacer(WkspcEdit, AbroEdicion, ref PCursor);
 
                 // Every failure is rethrown as ArgumentException holding only the message text.
                 throw new ArgumentException(ex.Message);
@@ -161,6 +161,7 @@ namespace RenmeVel.DAO
                         PRow.Store();
                     }
                     //libero memoria
+                    if (Marshal.IsComObject(PCursor)) Marshal.ReleaseComObject(PCursor);
                     PCursor = null;
 
                     //Finalizar transacción (Transacciones de SIGdb pag 123)
@@ -177,6 +178,7 @@ namespace RenmeVel.DAO
                 Logger.EscribirLog(DateTime.Now + "  -  " +
                     IdiomaBD.RM.GetString("errorBD6") + ex.Message + IdiomaBD.RM.GetString("actEsta"));
                 
+                Edicion.Deshacer(WkspcEdit, AbroEdicion, ref PCursor);
                 throw new ArgumentException(ex.Message);
             }
         }
@@ -220,6 +222,7 @@ namespace RenmeVel.DAO
                         PRow.Delete();
                     }
                     //libero memoria
+                    if (Marshal.IsComObject(PCursor)) Marshal.ReleaseComObject(PCursor);
                     PCursor = null;
 
                     //Finalizar transacción (Transacciones de SIGdb pag 123)
@@ -237,6 +240,7 @@ namespace RenmeVel.DAO
                 Logger.EscribirLog(DateTime.Now + "  -  " +
                     IdiomaBD.RM.GetString("errorBD7") + ex.Message + IdiomaBD.RM.GetString("elimEsta"));
 
+                Edicion.Deshacer(WkspcEdit, AbroEdicion, ref PCursor);
                 throw new ArgumentException(ex.Message);                
             }            
         }
@@ -285,6 +289,7 @@ namespace RenmeVel.DAO
                     }
 
                     //libero memoria
+                    if (Marshal.IsComObject(PCursor)) Marshal.ReleaseComObject(PCursor);
                     PCursor = null;
                 }
 
@@ -295,6 +300,7 @@ namespace RenmeVel.DAO
                 Logger.EscribirLog(DateTime.Now + "  -  " +
                     IdiomaBD.RM.GetString("errorBD8") + ex.Message + IdiomaBD.RM.GetString("consEsta"));
 
+                Edicion.LiberarCursor(ref PCursor);
                 throw new ArgumentException(ex.Message);
             }
         }
@@ -327,6 +333,7 @@ namespace RenmeVel.DAO
                     }
 
                     //libero memoria
+                    if (Marshal.IsComObject(PCursor)) Marshal.ReleaseComObject(PCursor);
                     PCursor = null;
                 }
 
@@ -339,6 +346,7 @@ namespace RenmeVel.DAO
                 Logger.EscribirLog(DateTime.Now + "  -  " +
                     IdiomaBD.RM.GetString("errorBD8") + ex.Message + IdiomaBD.RM.GetString("consEsta"));
 
+                Edicion.LiberarCursor(ref PCursor);
                 throw new ArgumentException(ex.Message);
             }
         }        

@@ -1,7 +1,9 @@
 using System;
 using System.Globalization;
 using System.Text;
+using System.Runtime.InteropServices;
 using ESRI.ArcGIS.Geodatabase;
+using RenmeVel.DAO.Utilidades;
 using ESRI.ArcGIS.ArcMapUI;
 using RenmeVel.Negocio;
 using RenmeVel.Utilidades;
@@ -151,6 +153,7 @@ namespace RenmeVel.DAO
                 // ArgumentException keeps only the message, not the original exception or its
                 // stack.
                 Logger.EscribirLog(DateTime.Now + "  -  " + IdiomaBD.RM.GetString("errorBD17") + ex.Message + IdiomaBD.RM.GetString("insertarExpediente"));
+                Edicion.Deshacer(WkspcEdit, AbroEdicion, ref PCursor);
                 throw new ArgumentException(ex.Message);
             }
         }
@@ -208,13 +211,14 @@ namespace RenmeVel.DAO
                         PRow.set_Value(PRow.Fields.FindField("PROVEEDOR"), expediente.Proveedor);
                         PRow.set_Value(PRow.Fields.FindField("TITULO"), expediente.Titulo);
                         PRow.set_Value(PRow.Fields.FindField("DESCRIPCION"), expediente.Descripcion);
+
+                        //Save changes.
+                        PRow.Store();
                     }
 
                     //Dissolve the cursor
+                    if (Marshal.IsComObject(PCursor)) Marshal.ReleaseComObject(PCursor);
                     PCursor = null;
-
-                    //Save changes.
-                    PRow.Store();
 
                     // Closes the edit operation before a possible StopEditing. The same order is
                     // used in every editing method.
@@ -230,6 +234,7 @@ namespace RenmeVel.DAO
             catch (Exception ex)
             {
                 Logger.EscribirLog(DateTime.Now + "  -  " + IdiomaBD.RM.GetString("errorBD18") + ex.Message + IdiomaBD.RM.GetString("actExpediente"));
+                Edicion.Deshacer(WkspcEdit, AbroEdicion, ref PCursor);
                 throw new ArgumentException(ex.Message);
             }
         }
@@ -273,6 +278,7 @@ namespace RenmeVel.DAO
                     }
 
                     //Dissolve the cursor
+                    if (Marshal.IsComObject(PCursor)) Marshal.ReleaseComObject(PCursor);
                     PCursor = null;
 
                     WkspcEdit.StopEditOperation();
@@ -287,6 +293,7 @@ namespace RenmeVel.DAO
             catch (System.Exception ex)
             {
                 Logger.EscribirLog(DateTime.Now + "  -  " + IdiomaBD.RM.GetString("errorBD19") + ex.Message + IdiomaBD.RM.GetString("elExpediente"));
+                Edicion.Deshacer(WkspcEdit, AbroEdicion, ref PCursor);
                 throw new ArgumentException(ex.Message);
             }
         }
@@ -348,6 +355,7 @@ namespace RenmeVel.DAO
                         }
                     }
                     //Dissolve the cursor.
+                    if (Marshal.IsComObject(PCursor)) Marshal.ReleaseComObject(PCursor);
                     PCursor = null;
                 }
                 return expedientes;
@@ -356,6 +364,7 @@ namespace RenmeVel.DAO
             {
 
                 Logger.EscribirLog(DateTime.Now + "  -  " + IdiomaBD.RM.GetString("errorBD20") + ex.Message + IdiomaBD.RM.GetString("conExpediente"));
+                Edicion.LiberarCursor(ref PCursor);
                 throw new ArgumentException(ex.Message);
             }
         }
@@ -402,6 +411,7 @@ namespace RenmeVel.DAO
                     }
 
                     //Dissolve the cursor.
+                    if (Marshal.IsComObject(PCursor)) Marshal.ReleaseComObject(PCursor);
                     PCursor = null;
                 }
                 return expediente;
@@ -410,6 +420,7 @@ namespace RenmeVel.DAO
             {
 
                 Logger.EscribirLog(DateTime.Now + "  -  " + IdiomaBD.RM.GetString("errorBD20") + ex.Message + IdiomaBD.RM.GetString("conExpediente"));
+                Edicion.LiberarCursor(ref PCursor);
                 throw new ArgumentException(ex.Message);
             }
         }
@@ -441,6 +452,7 @@ namespace RenmeVel.DAO
                     }
 
                     //Dissolve the cursor.
+                    if (Marshal.IsComObject(PCursor)) Marshal.ReleaseComObject(PCursor);
                     PCursor = null;
                 }
                 return existeCodigoExpediente;
@@ -448,6 +460,7 @@ namespace RenmeVel.DAO
             catch (Exception ex)
             {
                 Logger.EscribirLog(DateTime.Now + "  -  " + IdiomaBD.RM.GetString("errorBD20") + ex.Message + IdiomaBD.RM.GetString("conExpediente"));
+                Edicion.LiberarCursor(ref PCursor);
                 throw new ArgumentException(ex.Message);
             }
         }

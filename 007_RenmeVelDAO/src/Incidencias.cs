@@ -1,5 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
+using System.Runtime.InteropServices;
 
 using ESRI.ArcGIS.Geodatabase;
 using ESRI.ArcGIS.ArcMapUI;
@@ -7,6 +8,7 @@ using ESRI.ArcGIS.ArcMapUI;
 using RenmeVel.Negocio;
 using RenmeVel.Utilidades;
 using RenmeVel.Log;
+using RenmeVel.DAO.Utilidades;
 
 namespace RenmeVel.DAO
 {
@@ -90,7 +92,8 @@ namespace RenmeVel.DAO
                     pDataStat.Field = "ID_INCI";
                     // Reads every row of the table to find the highest ID_INCI; the cost grows
                     // with the size of the table.
-                    pDataStat.Cursor = PTable.Search(null, false);
+                    PCursor = PTable.Search(null, false);
+                    pDataStat.Cursor = PCursor;
                     // An empty table has no statistics, so numbering starts at 1.
                     if (pDataStat.Statistics.Count == 0)
                     {
@@ -103,6 +106,8 @@ namespace RenmeVel.DAO
                         // and get the same number.
                         incidencia.IdInci = Int32.Parse(pDataStat.Statistics.Maximum.ToString(System.Globalization.CultureInfo.InvariantCulture), System.Globalization.CultureInfo.InvariantCulture) + 1;
                     }
+                    if (Marshal.IsComObject(PCursor)) Marshal.ReleaseComObject(PCursor);
+                    PCursor = null;
                     // The number is written to the row and also kept in the returned object so the
                     // caller learns the assigned code.
                     PRow.set_Value(PRow.Fields.FindField("ID_INCI"), incidencia.IdInci);
@@ -152,6 +157,7 @@ namespace RenmeVel.DAO
                 // action name; the error is then thrown again as an ArgumentException that carries
                 // only the message.
                 Logger.EscribirLog(DateTime.Now + "  -  " + IdiomaBD.RM.GetString("errorBD13") + excepcion.Message + IdiomaBD.RM.GetString("insIncidencia"));
+                Edicion.Deshacer(WkspcEdit, AbroEdicion, ref PCursor);
                 throw new ArgumentException(excepcion.Message);
             }
         }
@@ -209,13 +215,10 @@ namespace RenmeVel.DAO
 
                         PRow.set_Value(PRow.Fields.FindField("ESTADO"), incidencia.Estado);
                         PRow.set_Value(PRow.Fields.FindField("OBSERVACIONES"), incidencia.Observaciones);
+                        PRow.Store();
                     }
+                    if (Marshal.IsComObject(PCursor)) Marshal.ReleaseComObject(PCursor);
                     PCursor = null;
-                    
-                    // Store runs even when no row matched. In that case PRow is null and the call
-                    // throws, which ends in the catch block without StopEditOperation or
-                    // StopEditing being called.
-                    PRow.Store();
 
                     WkspcEdit.StopEditOperation();
                     if (AbroEdicion == true)
@@ -227,6 +230,7 @@ namespace RenmeVel.DAO
             catch (Exception excepcion)
             {
                 Logger.EscribirLog(DateTime.Now + "  -  " + IdiomaBD.RM.GetString("errorBD14") + excepcion.Message + IdiomaBD.RM.GetString("actIncidencia"));
+                Edicion.Deshacer(WkspcEdit, AbroEdicion, ref PCursor);
                 throw new ArgumentException(excepcion.Message);
             }
         }
@@ -261,6 +265,7 @@ namespace RenmeVel.DAO
                     {
                         PRow.Delete();
                     }
+                    if (Marshal.IsComObject(PCursor)) Marshal.ReleaseComObject(PCursor);
                     PCursor = null;
 
                     WkspcEdit.StopEditOperation();
@@ -273,6 +278,7 @@ namespace RenmeVel.DAO
             catch (Exception excepcion)
             {
                 Logger.EscribirLog(DateTime.Now + "  -  " + IdiomaBD.RM.GetString("errorBD15") + excepcion.Message + IdiomaBD.RM.GetString("elIncidencia"));
+                Edicion.Deshacer(WkspcEdit, AbroEdicion, ref PCursor);
                 throw new ArgumentException(excepcion.Message);
             }
         }
@@ -331,6 +337,7 @@ namespace RenmeVel.DAO
                         coIncidencias.Add(incidencia);
                         PRow = PCursor.NextRow();
                     }
+                    if (Marshal.IsComObject(PCursor)) Marshal.ReleaseComObject(PCursor);
                     PCursor = null;
                 }
 
@@ -339,6 +346,7 @@ namespace RenmeVel.DAO
             catch (Exception excepcion)
             {
                 Logger.EscribirLog(DateTime.Now + "  -  " + IdiomaBD.RM.GetString("errorBD16") + excepcion.Message + IdiomaBD.RM.GetString("consIncidencia"));
+                Edicion.LiberarCursor(ref PCursor);
                 throw new ArgumentException(excepcion.Message);
             }
         }
@@ -386,6 +394,7 @@ namespace RenmeVel.DAO
                         incidencia.Estado = PRow.get_Value(PRow.Fields.FindField("ESTADO")).ToString();
                         incidencia.Observaciones = PRow.get_Value(PRow.Fields.FindField("OBSERVACIONES")).ToString();
                     }
+                    if (Marshal.IsComObject(PCursor)) Marshal.ReleaseComObject(PCursor);
                     PCursor = null;
                 }
 
@@ -394,6 +403,7 @@ namespace RenmeVel.DAO
             catch (Exception excepcion)
             {
                 Logger.EscribirLog(DateTime.Now + "  -  " + IdiomaBD.RM.GetString("errorBD16") + excepcion.Message + IdiomaBD.RM.GetString("consIncidencia"));
+                Edicion.LiberarCursor(ref PCursor);
                 throw new ArgumentException(excepcion.Message);
             }
         }

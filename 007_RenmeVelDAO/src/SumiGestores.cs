@@ -1,6 +1,8 @@
 using System;
 using System.Text;
+using System.Runtime.InteropServices;
 using ESRI.ArcGIS.Geodatabase;
+using RenmeVel.DAO.Utilidades;
 using RenmeVel.Negocio;
 using ESRI.ArcGIS.ArcMapUI;
 using System.Collections.ObjectModel;
@@ -115,7 +117,8 @@ namespace RenmeVel.DAO
                     // maximum of 41 gives 42. An empty table gives 1.
                     pDataStat = new DataStatisticsClass();
                     pDataStat.Field = "ID_SUMIGEST";
-                    pDataStat.Cursor = PTable.Search(null, false);
+                    PCursor = PTable.Search(null, false);
+                    pDataStat.Cursor = PCursor;
 
                     // Statistics over a cursor with no rows report a count of zero, so the maximum
                     // is not read in that case.
@@ -130,6 +133,8 @@ namespace RenmeVel.DAO
                         // as "41" parses to 41 and becomes 42.
                         sumiGest.IdSumigest= int.Parse(pDataStat.Statistics.Maximum.ToString(System.Globalization.CultureInfo.InvariantCulture), System.Globalization.CultureInfo.InvariantCulture) + 1;
                     }//end-else
+                    if (Marshal.IsComObject(PCursor)) Marshal.ReleaseComObject(PCursor);
+                    PCursor = null;
 
 					// Fields are located by name on every call; a field name missing from the
 					// table yields an index of -1 and set_Value fails.
@@ -161,6 +166,8 @@ namespace RenmeVel.DAO
                 RenmeVel.Log.Logger.EscribirLog(System.DateTime.Now + "  -  " +
                 RenmeVel.Utilidades.IdiomaBD.RM.GetString("errorBD21") +
                  ex.Message + RenmeVel.Utilidades.IdiomaBD.RM.GetString("insertarSumi"));
+                Edicion.Deshacer(WkspcEdit, AbroEdicion, ref PCursor);
+
                 // Every failure is logged and rethrown as ArgumentException carrying only the
                 // original message; callers catch that type.
                 throw new ArgumentException(ex.Message);
@@ -208,12 +215,11 @@ namespace RenmeVel.DAO
 						PRow.set_Value(PRow.Fields.FindField("TELEFONO"),sumiGest.Telefono);
 						PRow.set_Value(PRow.Fields.FindField("MAIL"),sumiGest.Mail);
 						PRow.set_Value(PRow.Fields.FindField("OBSERVACIONES"),sumiGest.Observaciones);
+                        PRow.Store();
                     }//end-if
                     //Eliminando el cursor
+                    if (Marshal.IsComObject(PCursor)) Marshal.ReleaseComObject(PCursor);
                     PCursor = null;
-                    // When no row matches, PRow is null here and Store throws; the catch then logs
-                    // it and raises ArgumentException.
-                    PRow.Store();
                     WkspcEdit.StopEditOperation();
 
                     if (AbroEdicion )
@@ -227,6 +233,7 @@ namespace RenmeVel.DAO
                 RenmeVel.Log.Logger.EscribirLog(System.DateTime.Now + "  -  " +
                 RenmeVel.Utilidades.IdiomaBD.RM.GetString("errorBD22") +
                  ex.Message + RenmeVel.Utilidades.IdiomaBD.RM.GetString("actSumi"));
+                Edicion.Deshacer(WkspcEdit, AbroEdicion, ref PCursor);
                 throw new ArgumentException(ex.Message);
             }//end-catch
         }//end-method
@@ -266,6 +273,7 @@ namespace RenmeVel.DAO
                         PRow.Delete();
                     }//end-if
 
+                    if (Marshal.IsComObject(PCursor)) Marshal.ReleaseComObject(PCursor);
                     PCursor = null;
 
                     WkspcEdit.StopEditOperation();
@@ -283,6 +291,7 @@ namespace RenmeVel.DAO
                 RenmeVel.Log.Logger.EscribirLog(DateTime.Now + "  -  " +
                 RenmeVel.Utilidades.IdiomaBD.RM.GetString("errorBD23") +
                  ex.Message + RenmeVel.Utilidades.IdiomaBD.RM.GetString("elSumi"));
+                Edicion.Deshacer(WkspcEdit, AbroEdicion, ref PCursor);
                 throw new ArgumentException(ex.Message);
             }//end-catch
         }//end-method
@@ -329,6 +338,7 @@ namespace RenmeVel.DAO
                         PRow = PCursor.NextRow();
                     }//end-while
 
+                    if (Marshal.IsComObject(PCursor)) Marshal.ReleaseComObject(PCursor);
                     PCursor = null;
 
                 }//end-if
@@ -340,6 +350,7 @@ namespace RenmeVel.DAO
                 RenmeVel.Log.Logger.EscribirLog(DateTime.Now + "  -  " +
                 RenmeVel.Utilidades.IdiomaBD.RM.GetString("errorBD24") +
                  ex.Message + RenmeVel.Utilidades.IdiomaBD.RM.GetString("conSumi"));
+                Edicion.LiberarCursor(ref PCursor);
                 throw new ArgumentException(ex.Message);
             }//end-catch
         }//end-method
@@ -377,6 +388,7 @@ namespace RenmeVel.DAO
 
                     }//end-if
 
+                    if (Marshal.IsComObject(PCursor)) Marshal.ReleaseComObject(PCursor);
                     PCursor = null;
 
                 }//end-if
@@ -388,6 +400,7 @@ namespace RenmeVel.DAO
                 RenmeVel.Log.Logger.EscribirLog(DateTime.Now + "  -  " +
                 RenmeVel.Utilidades.IdiomaBD.RM.GetString("errorBD24") +
                  ex.Message + RenmeVel.Utilidades.IdiomaBD.RM.GetString("conSumi"));
+                Edicion.LiberarCursor(ref PCursor);
                 throw new ArgumentException(ex.Message);
             }//end-catch
         }//end-method

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Globalization;
+using System.Runtime.InteropServices;
 
 using ESRI.ArcGIS.Geodatabase;
 using ESRI.ArcGIS.ArcMapUI;
@@ -8,6 +9,7 @@ using ESRI.ArcGIS.ArcMapUI;
 using RenmeVel.Negocio;
 using RenmeVel.Utilidades;
 using RenmeVel.Log;
+using RenmeVel.DAO.Utilidades;
 
 namespace RenmeVel.DAO
 {
@@ -88,9 +90,7 @@ namespace RenmeVel.DAO
                     //preparo fila en memoria
                     PRow = this.PTable.CreateRow();
 
-                    // The caller chooses the OBJECTID; this row is written with the value from
-                    // tipoRed as given.
-                    PRow.set_Value(PRow.Fields.FindField("OBJECTID"), tipoRed.ObjectId);
+                    // OBJECTID lo asigna la geodatabase: no es editable
                     PRow.set_Value(PRow.Fields.FindField("DESCRIPCION"), tipoRed.Descripcion);
 
                     //almacena cambios en la fila pero sin grabarla en la tabla todavia
@@ -109,11 +109,13 @@ namespace RenmeVel.DAO
             }
             catch (Exception ex)
             {                
-                // On any failure the edit operation and a session opened here are left open; the
-                // log line joins the time, the localized prefix, the message and the localized
-                // suffix.
+                // On any failure the log line joins the time, the localized prefix, the message and
+                // the localized suffix; the edit operation is aborted and a session opened here is
+                // discarded.
                 Logger.EscribirLog(DateTime.Now + "  -  " +
                     IdiomaBD.RM.GetString("errorBD9")+ ex.Message + IdiomaBD.RM.GetString("insTipoRed"));
+                Edicion.Deshacer(WkspcEdit, AbroEdicion, ref PCursor);
+
                 // Callers only receive ArgumentException carrying the original message; the
                 // original type and stack trace are lost.
                 throw new ArgumentException(ex.Message);
@@ -165,6 +167,7 @@ namespace RenmeVel.DAO
                         PRow.Store();
                     }
                     //libero memoria
+                    if (Marshal.IsComObject(PCursor)) Marshal.ReleaseComObject(PCursor);
                     PCursor = null;
 
                     //Finalizar transacción (Transacciones de SIGdb pag 123)
@@ -181,6 +184,7 @@ namespace RenmeVel.DAO
                 Logger.EscribirLog(DateTime.Now + "  -  " +
                     IdiomaBD.RM.GetString("errorBD10")+ ex.Message + IdiomaBD.RM.GetString("actTipoRed"));
 
+                Edicion.Deshacer(WkspcEdit, AbroEdicion, ref PCursor);
                 throw new ArgumentException(ex.Message);
             }
         }
@@ -226,6 +230,7 @@ namespace RenmeVel.DAO
                         PRow.Delete();
                     }
                     //libero memoria
+                    if (Marshal.IsComObject(PCursor)) Marshal.ReleaseComObject(PCursor);
                     PCursor = null;
 
                     //Finalizar transacción (Transacciones de SIGdb pag 123)
@@ -243,6 +248,7 @@ namespace RenmeVel.DAO
                 Logger.EscribirLog(DateTime.Now + "  -  " +
                     IdiomaBD.RM.GetString("errorBD11") + ex.Message + IdiomaBD.RM.GetString("elTipoRed"));
 
+                Edicion.Deshacer(WkspcEdit, AbroEdicion, ref PCursor);
                 throw new ArgumentException(ex.Message);                
             }            
         }
@@ -294,6 +300,7 @@ namespace RenmeVel.DAO
                     }
 
                     //libero memoria
+                    if (Marshal.IsComObject(PCursor)) Marshal.ReleaseComObject(PCursor);
                     PCursor = null;
                 }
 
@@ -304,6 +311,7 @@ namespace RenmeVel.DAO
                 Logger.EscribirLog(DateTime.Now + "  -  " +
                     IdiomaBD.RM.GetString("errorBD12") + ex.Message + IdiomaBD.RM.GetString("consTipoRed"));
 
+                Edicion.LiberarCursor(ref PCursor);
                 throw new ArgumentException(ex.Message);                                
             }
         }
@@ -338,6 +346,7 @@ namespace RenmeVel.DAO
                     }
 
                     //libero memoria
+                    if (Marshal.IsComObject(PCursor)) Marshal.ReleaseComObject(PCursor);
                     PCursor = null;
                 }
 
@@ -348,6 +357,7 @@ namespace RenmeVel.DAO
                 Logger.EscribirLog(DateTime.Now + "  -  " +
                     IdiomaBD.RM.GetString("errorBD12") + ex.Message + IdiomaBD.RM.GetString("consTipoRed"));
 
+                Edicion.LiberarCursor(ref PCursor);
                 throw new ArgumentException(ex.Message);
             }
         }

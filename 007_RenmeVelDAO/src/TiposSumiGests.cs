@@ -1,11 +1,13 @@
 using System;
 using System.Collections.ObjectModel;
+using System.Runtime.InteropServices;
 using ESRI.ArcGIS.Geodatabase;
 
 using RenmeVel.Negocio;
 using ESRI.ArcGIS.ArcMapUI;
 using RenmeVel.Utilidades;
 using RenmeVel.Log;
+using RenmeVel.DAO.Utilidades;
 
 namespace RenmeVel.DAO
 {
@@ -69,10 +71,8 @@ namespace RenmeVel.DAO
                     }
                     WkspcEdit.StartEditOperation();
 
-                    // The OBJECTID is taken from the caller and not generated here; the caller
-                    // must supply the value that decides the key.
+                    // OBJECTID lo asigna la geodatabase: no es editable
                     PRow = PTable.CreateRow();
-                    PRow.set_Value(PRow.Fields.FindField("OBJECTID"), tipoSumiGest.ObjectId);
                     PRow.set_Value(PRow.Fields.FindField("DESCRIPCION"), tipoSumiGest.Descripcion);
                     PRow.Store();
 
@@ -86,6 +86,7 @@ namespace RenmeVel.DAO
             catch (Exception excepcion)
             {
                 Logger.EscribirLog(DateTime.Now + "  -  " + IdiomaBD.RM.GetString("errorBD28") + excepcion.Message + IdiomaBD.RM.GetString("insTipoSumi"));
+                Edicion.Deshacer(WkspcEdit, AbroEdicion, ref PCursor);
                 throw new ArgumentException(excepcion.Message);
             }
         }
@@ -119,13 +120,11 @@ namespace RenmeVel.DAO
                     if (PRow != null)
                     {
                         PRow.set_Value(PRow.Fields.FindField("DESCRIPCION"), tipoSumiGest.Descripcion);
+                        PRow.Store();
                     }
+                    if (Marshal.IsComObject(PCursor)) Marshal.ReleaseComObject(PCursor);
                     PCursor = null;
 
-                    // Store runs even when no row matched. In that case PRow is null and the call
-                    // throws, which ends in the catch block without StopEditOperation or
-                    // StopEditing being called.
-                    PRow.Store();
                     WkspcEdit.StopEditOperation();
                     if (AbroEdicion == true)
                     {
@@ -137,6 +136,7 @@ namespace RenmeVel.DAO
             catch (Exception excepcion)
             {
                 Logger.EscribirLog(DateTime.Now + "  -  " + IdiomaBD.RM.GetString("errorBD29") + excepcion.Message + IdiomaBD.RM.GetString("actTipoSumi"));
+                Edicion.Deshacer(WkspcEdit, AbroEdicion, ref PCursor);
                 throw new ArgumentException(excepcion.Message);
             }
         }
@@ -171,6 +171,7 @@ namespace RenmeVel.DAO
                     {
                         PRow.Delete();
                     }
+                    if (Marshal.IsComObject(PCursor)) Marshal.ReleaseComObject(PCursor);
                     PCursor = null;
 
                     WkspcEdit.StopEditOperation();
@@ -183,6 +184,7 @@ namespace RenmeVel.DAO
             catch (Exception excepcion)
             {
                 Logger.EscribirLog(DateTime.Now + "  -  " + IdiomaBD.RM.GetString("errorBD30") + excepcion.Message + IdiomaBD.RM.GetString("elTipoSumi"));
+                Edicion.Deshacer(WkspcEdit, AbroEdicion, ref PCursor);
                 throw new ArgumentException(excepcion.Message);
             }
         }
@@ -218,6 +220,7 @@ namespace RenmeVel.DAO
                         coTiposSumiGest.Add(tipoSumiGest);
                         PRow = PCursor.NextRow();
                     }
+                    if (Marshal.IsComObject(PCursor)) Marshal.ReleaseComObject(PCursor);
                     PCursor = null;
                 }
 
@@ -226,6 +229,7 @@ namespace RenmeVel.DAO
             catch (Exception excepcion)
             {
                 Logger.EscribirLog(DateTime.Now + "  -  " + IdiomaBD.RM.GetString("errorBD31") + excepcion.Message + IdiomaBD.RM.GetString("consTipoSumi"));
+                Edicion.LiberarCursor(ref PCursor);
                 throw new ArgumentException(excepcion.Message);
             }
         }
@@ -254,6 +258,7 @@ namespace RenmeVel.DAO
                         tipoSumiGest.ObjectId = Int32.Parse(PRow.get_Value(PRow.Fields.FindField("OBJECTID")).ToString(), System.Globalization.CultureInfo.InvariantCulture);
                         tipoSumiGest.Descripcion = PRow.get_Value(PRow.Fields.FindField("DESCRIPCION")).ToString();
                     }
+                    if (Marshal.IsComObject(PCursor)) Marshal.ReleaseComObject(PCursor);
                     PCursor = null;
                 }
 
@@ -264,6 +269,7 @@ namespace RenmeVel.DAO
                 // Uses the same log keys as the filtered lookup, so the log does not show which of
                 // the two methods failed.
                 Logger.EscribirLog(DateTime.Now + "  -  " + IdiomaBD.RM.GetString("errorBD31") + excepcion.Message + IdiomaBD.RM.GetString("consTipoSumi"));
+                Edicion.LiberarCursor(ref PCursor);
                 throw new ArgumentException(excepcion.Message);
             }
         }

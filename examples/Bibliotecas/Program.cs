@@ -33,7 +33,7 @@ namespace Bibliotecas
             tablas.ReadXmlSchema(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "TablasCYTAVAN.xsd"));
             IMxDocument doc = new MxDocumentClass(tablas);
 
-            RenmeVel.Logica.Estados.Insertar(new Estado { ObjectId = 1, Descripcion = "Abierta" }, doc);
+            RenmeVel.Logica.Estados.Insertar(new Estado { Descripcion = "Abierta" }, doc);
             SumiGest sumiGest = RenmeVel.Logica.SumiGestores.Insertar(new SumiGest { Tipo = "Suministrador", Nombre = "Aguas del Norte", Telefono = "900100200" }, doc);
             Incidencia incidencia = RenmeVel.Logica.Incidencias.Insertar(new Incidencia { TipoRed = "Abastecimiento", Descripcion = "Fuga en la válvula", FApertura = DateTime.Today, Estado = "Abierta" }, doc);
             RenmeVel.Logica.Expedientes.Insertar(new Expediente { CodExp = "EXP-001", Fecha = DateTime.Today, Titulo = "Renovación de válvulas" }, doc);

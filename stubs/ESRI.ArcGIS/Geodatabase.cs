@@ -139,7 +139,13 @@ namespace ESRI.ArcGIS.Geodatabase
         void StartEditing(bool withUndoRedo);
         void StartEditOperation();
         void StopEditOperation();
+        void AbortEditOperation();
         void StopEditing(bool saveEdits);
+    }
+
+    public interface IWorkspaceEdit2 : IWorkspaceEdit
+    {
+        bool IsInEditOperation { get; }
     }
 
     public interface IWorkspaceFactory
@@ -370,6 +376,10 @@ namespace ESRI.ArcGIS.Geodatabase
 
         public void set_Value(int index, object value)
         {
+            if (Registro.Table.Columns[index].AutoIncrement)
+            {
+                throw new COMException("El campo " + Registro.Table.Columns[index].ColumnName + " no es editable");
+            }
             Registro[index] = value is Geometria ? ((Geometria)value).Base : (value ?? DBNull.Value);
         }
 
@@ -745,12 +755,14 @@ namespace ESRI.ArcGIS.Geodatabase
 
     /// <summary>
     /// Las tablas de un documento de mapa, en un DataSet: StopEditing(true) guarda los cambios y
-    /// StopEditing(false) los descarta.
+    /// StopEditing(false) los descarta; AbortEditOperation deshace solo los de la operación en curso,
+    /// y no se empieza una operación mientras haya otra en curso.
     /// </summary>
-    internal class EspacioMemoria : IWorkspace, IWorkspaceEdit
+    internal class EspacioMemoria : IWorkspace, IWorkspaceEdit2
     {
         private readonly DataSet datos;
         private bool editando;
+        private DataSet antesDeLaOperacion;
 
         internal EspacioMemoria(DataSet datos)
         {
@@ -767,6 +779,11 @@ namespace ESRI.ArcGIS.Geodatabase
             return editando;
         }
 
+        public bool IsInEditOperation
+        {
+            get { return antesDeLaOperacion != null; }
+        }
+
         public void StartEditing(bool withUndoRedo)
         {
             editando = true;
@@ -774,10 +791,23 @@ namespace ESRI.ArcGIS.Geodatabase
 
         public void StartEditOperation()
         {
+            if (IsInEditOperation)
+            {
+                throw new COMException("Ya hay una operación de edición en curso");
+            }
+            antesDeLaOperacion = datos.Copy();
         }
 
         public void StopEditOperation()
         {
+            antesDeLaOperacion = null;
+        }
+
+        public void AbortEditOperation()
+        {
+            datos.Clear();
+            datos.Merge(antesDeLaOperacion);
+            antesDeLaOperacion = null;
         }
 
         public void StopEditing(bool saveEdits)

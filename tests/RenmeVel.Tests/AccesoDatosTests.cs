@@ -1,7 +1,9 @@
 using System;
+using System.Data;
 using System.IO;
 using System.Linq;
 using ESRI.ArcGIS.ArcMapUI;
+using ESRI.ArcGIS.Geodatabase;
 using RenmeVel.Negocio;
 using Xunit;
 
@@ -12,18 +14,18 @@ namespace RenmeVel.Tests
         private readonly IMxDocument doc = Documento.Nuevo();
 
         [Fact]
-        public void EstadosConObjectIdDelLlamante()
+        public void EstadosConObjectIdDeLaTabla()
         {
             Assert.True(Logica.Estados.ExisteConexion(doc));
             Logica.Estados.Insertar(new Estado { ObjectId = 7, Descripcion = "Abierta" }, doc);
-            Logica.Estados.Insertar(new Estado { ObjectId = 9, Descripcion = "Cerrada" }, doc);
-            Logica.Estados.Actualizar(new Estado { ObjectId = 9, Descripcion = "Resuelta" }, doc);
+            Logica.Estados.Insertar(new Estado { Descripcion = "Cerrada" }, doc);
+            Logica.Estados.Actualizar(new Estado { ObjectId = 2, Descripcion = "Resuelta" }, doc);
 
-            Assert.Equal("Resuelta", Logica.Estados.Recuperar(9, doc).Descripcion);
-            Assert.Equal(new[] { 7 }, Logica.Estados.Recuperar("DESCRIPCION = 'Abierta'", doc).Select(e => e.ObjectId));
+            Assert.Equal("Resuelta", Logica.Estados.Recuperar(2, doc).Descripcion);
+            Assert.Equal(new[] { 1 }, Logica.Estados.Recuperar("DESCRIPCION = 'Abierta'", doc).Select(e => e.ObjectId));
 
-            Logica.Estados.Borrar(new Estado { ObjectId = 7 }, doc);
-            Logica.Estados.Borrar(new[] { new Estado { ObjectId = 9 } }, doc);
+            Logica.Estados.Borrar(new Estado { ObjectId = 1 }, doc);
+            Logica.Estados.Borrar(new[] { new Estado { ObjectId = 2 } }, doc);
             Assert.Empty(Logica.Estados.Recuperar("", doc));
         }
 
@@ -31,16 +33,16 @@ namespace RenmeVel.Tests
         public void TiposRedesYTiposSumiGests()
         {
             Logica.TiposRedes.Insertar(new TipoRed { ObjectId = 3, Descripcion = "Agua" }, doc);
-            Logica.TiposRedes.Actualizar(new TipoRed { ObjectId = 3, Descripcion = "Gas" }, doc);
-            Assert.Equal("Gas", Logica.TiposRedes.Recuperar(3, doc).Descripcion);
-            Logica.TiposRedes.Borrar(new[] { new TipoRed { ObjectId = 3 } }, doc);
+            Logica.TiposRedes.Actualizar(new TipoRed { ObjectId = 1, Descripcion = "Gas" }, doc);
+            Assert.Equal("Gas", Logica.TiposRedes.Recuperar(1, doc).Descripcion);
+            Logica.TiposRedes.Borrar(new[] { new TipoRed { ObjectId = 1 } }, doc);
             Assert.Empty(Logica.TiposRedes.Recuperar(null, doc));
 
             Logica.TipoSumiGests.Insertar(new TipoSumiGest { ObjectId = 4, Descripcion = "Suministrador" }, doc);
-            Logica.TipoSumiGests.Actualizar(new TipoSumiGest { ObjectId = 4, Descripcion = "Gestor" }, doc);
-            Assert.Equal("Gestor", Logica.TipoSumiGests.Recuperar("OBJECTID = 4", doc).Single().Descripcion);
-            Logica.TipoSumiGests.Borrar(new TipoSumiGest { ObjectId = 4 }, doc);
-            Assert.Null(Logica.TipoSumiGests.Recuperar(4, doc).Descripcion);
+            Logica.TipoSumiGests.Actualizar(new TipoSumiGest { ObjectId = 1, Descripcion = "Gestor" }, doc);
+            Assert.Equal("Gestor", Logica.TipoSumiGests.Recuperar("OBJECTID = 1", doc).Single().Descripcion);
+            Logica.TipoSumiGests.Borrar(new TipoSumiGest { ObjectId = 1 }, doc);
+            Assert.Null(Logica.TipoSumiGests.Recuperar(1, doc).Descripcion);
         }
 
         [Fact]
@@ -109,11 +111,12 @@ namespace RenmeVel.Tests
         {
             Logica.ElementosSumiGestores.Insertar(new[]
             {
-                new ElementoSumiGest { IdSumigest = 1, Capa = "Tuberias", IdElem = 10 },
-                new ElementoSumiGest { IdSumigest = 1, Capa = "Valvulas", IdElem = 10 },
-                new ElementoSumiGest { IdSumigest = 2, Capa = "Tuberias", IdElem = 10 },
+                new ElementoSumiGest { IdSumigest = 1, Capa = "Tuberias", IdElem = 10.5 },
+                new ElementoSumiGest { IdSumigest = 1, Capa = "Valvulas", IdElem = 10.5 },
+                new ElementoSumiGest { IdSumigest = 2, Capa = "Tuberias", IdElem = 10.5 },
             }, doc);
-            Assert.Equal(new[] { 1, 2 }, Logica.ElementosSumiGestores.RecuperarPorElemento("Tuberias", 10, doc).Select(e => e.IdSumigest));
+            Assert.Equal(new[] { 1, 2 }, Logica.ElementosSumiGestores.RecuperarPorElemento("Tuberias", 10.5, doc).Select(e => e.IdSumigest));
+            Assert.Equal(10.5, Logica.ElementosSumiGestores.RecuperarPorSumiGest(2, doc).Single().IdElem);
             Assert.Equal(new[] { "Tuberias", "Valvulas" }, Logica.ElementosSumiGestores.RecuperarPorSumiGest(1, doc).Select(e => e.Capa));
             ElementoSumiGest enlace = Logica.ElementosSumiGestores.Recuperar("CAPA = 'Valvulas'", doc).Single();
             Assert.Equal("Valvulas", Logica.ElementosSumiGestores.Recuperar(enlace.ObjectId, doc).Capa);
@@ -123,12 +126,12 @@ namespace RenmeVel.Tests
 
             Logica.ElementosIncidencias.Insertar(new[]
             {
-                new ElementoIncidencia { IdInci = 5, Capa = "Tuberias", IdElem = 10 },
-                new ElementoIncidencia { IdInci = 6, Capa = "Tuberias", IdElem = 10 },
+                new ElementoIncidencia { IdInci = 5, Capa = "Tuberias", IdElem = 10.5 },
+                new ElementoIncidencia { IdInci = 6, Capa = "Tuberias", IdElem = 10.5 },
             }, doc);
             Logica.ElementosIncidencias.Insertar(new ElementoIncidencia { IdInci = 5, Capa = "Valvulas", IdElem = 11 }, doc);
-            Assert.Equal(new[] { 5, 6 }, Logica.ElementosIncidencias.RecuperarPorElemento("Tuberias", 10, doc).Select(e => e.IdInci));
-            Assert.Equal(new[] { 10.0, 11.0 }, Logica.ElementosIncidencias.RecuperarPorIncidencia(5, doc).Select(e => e.IdElem));
+            Assert.Equal(new[] { 5, 6 }, Logica.ElementosIncidencias.RecuperarPorElemento("Tuberias", 10.5, doc).Select(e => e.IdInci));
+            Assert.Equal(new[] { 10.5, 11.0 }, Logica.ElementosIncidencias.RecuperarPorIncidencia(5, doc).Select(e => e.IdElem));
             ElementoIncidencia otro = Logica.ElementosIncidencias.Recuperar("ID_INCI = 6", doc).Single();
             Assert.Equal(6, Logica.ElementosIncidencias.Recuperar(otro.ObjectId, doc).IdInci);
             Logica.ElementosIncidencias.Borrar(otro, doc);
@@ -152,9 +155,63 @@ namespace RenmeVel.Tests
         }
 
         [Fact]
-        public void ActualizarUnSumiGestQueNoExisteFalla()
+        public void ActualizarLoQueNoExisteNoCambiaNada()
         {
-            Assert.Throws<ArgumentException>(() => Logica.SumiGestores.Actualizar(new SumiGest { IdSumigest = 99, Nombre = "Nadie" }, doc));
+            Logica.SumiGestores.Actualizar(new SumiGest { IdSumigest = 99, Nombre = "Nadie" }, doc);
+            Logica.Incidencias.Actualizar(new Incidencia { IdInci = 99, Descripcion = "Nada" }, doc);
+            Logica.Expedientes.Actualizar(new Expediente { CodExp = "NO-EXISTE", Titulo = "Nada" }, doc);
+            Logica.TipoSumiGests.Actualizar(new TipoSumiGest { ObjectId = 99, Descripcion = "Nada" }, doc);
+
+            Assert.Empty(Logica.SumiGestores.Recuperar("", doc));
+            Assert.Empty(Logica.Incidencias.Recuperar("", doc));
+            Assert.Empty(Logica.Expedientes.Recuperar("", doc));
+            Assert.Empty(Logica.TipoSumiGests.Recuperar("", doc));
+        }
+
+        [Fact]
+        public void UnFalloDeshaceLaOperacionYLaSesionAbiertaEnLaLlamada()
+        {
+            DataSet tablas = new DataSet();
+            tablas.ReadXmlSchema(Path.Combine(Documento.Carpeta, "TablasCYTAVAN.xsd"));
+            // Tablas de un esquema anterior: a cada una le falta su último campo.
+            foreach (DataTable tabla in tablas.Tables)
+            {
+                tabla.Columns.RemoveAt(tabla.Columns.Count - 1);
+            }
+            tablas.Tables["CYTAVAN_INCIDENCIAS"].Rows.Add(null, 1, "Agua", "Fuga");
+            tablas.AcceptChanges();
+            IMxDocument viejo = new MxDocumentClass(tablas);
+            IWorkspaceEdit2 edicion = (IWorkspaceEdit2)((IDataset)new DAO.Estados(viejo).DevolverPTable()).Workspace;
+
+            Action[] llamadas =
+            {
+                () => Logica.Estados.Insertar(new Estado { Descripcion = "Abierta" }, viejo),
+                () => Logica.TiposRedes.Insertar(new TipoRed { Descripcion = "Agua" }, viejo),
+                () => Logica.TipoSumiGests.Insertar(new TipoSumiGest { Descripcion = "Gestor" }, viejo),
+                () => Logica.SumiGestores.Insertar(new SumiGest { Nombre = "Uno" }, viejo),
+                () => Logica.Incidencias.Insertar(new Incidencia { Descripcion = "Otra" }, viejo),
+                () => Logica.Incidencias.Actualizar(new Incidencia { IdInci = 1, TipoRed = "Gas" }, viejo),
+                () => Logica.Expedientes.Insertar(new Expediente { CodExp = "E-1" }, viejo),
+                () => Logica.ElementosSumiGestores.Insertar(new ElementoSumiGest { IdSumigest = 1, Capa = "Tuberias", IdElem = 1 }, viejo),
+                () => Logica.ElementosIncidencias.Insertar(new ElementoIncidencia { IdInci = 1, Capa = "Tuberias", IdElem = 1 }, viejo),
+            };
+            foreach (Action llamada in llamadas)
+            {
+                Assert.Throws<ArgumentException>(llamada);
+                Assert.False(edicion.IsInEditOperation);
+                Assert.False(edicion.IsBeingEdited());
+            }
+            Assert.False(tablas.HasChanges());
+            Assert.Equal("Agua", tablas.Tables["CYTAVAN_INCIDENCIAS"].Rows[0]["TIPO_RED"]);
+
+            // En una sesión de quien llama solo se deshace la operación que falla.
+            edicion.StartEditing(false);
+            Logica.Incidencias.Borrar(new Incidencia { IdInci = 1 }, viejo);
+            Assert.Throws<ArgumentException>(() => Logica.Estados.Insertar(new Estado { Descripcion = "Abierta" }, viejo));
+            Assert.False(edicion.IsInEditOperation);
+            Assert.True(edicion.IsBeingEdited());
+            edicion.StopEditing(true);
+            Assert.Empty(Logica.Incidencias.Recuperar("", viejo));
         }
 
         [Fact]
