@@ -343,10 +343,14 @@ namespace CYTAVAN01Exportador
                 {
                     double xmin = 0.0, ymin = 0.0, xmax = 0.0, ymax = 0.0;
 
-                    xmin = envelopeBase.MinX;
-                    xmax = envelopeUnion.MaxX;
-                    ymin = envelopeBase.MinY;
-                    ymax = envelopeUnion.MaxY;
+                    // Si todas las capas están vacías no hay envolvente ni boundedBy
+                    if (envelopeBase != null)
+                    {
+                        xmin = envelopeBase.MinX;
+                        xmax = envelopeUnion.MaxX;
+                        ymin = envelopeBase.MinY;
+                        ymax = envelopeUnion.MaxY;
+                    }
 
                     // Buscamos el rectangulo envolvente
                     for (int j = 1; j < arrayEnvelop.Length; j++)
@@ -377,7 +381,10 @@ namespace CYTAVAN01Exportador
                     // The bounding box goes right after the root element and before any
                     // featureMember, because the writer is forward-only and the schema expects
                     // boundedBy first.
-                    EscribirBounded(w, coordinateEspaciales, xmin, ymin, xmax, ymax);
+                    if (envelopeBase != null)
+                    {
+                        EscribirBounded(w, coordinateEspaciales, xmin, ymin, xmax, ymax);
+                    }
                 }
                 catch (Exception ex)
                 {
@@ -440,7 +447,7 @@ namespace CYTAVAN01Exportador
                                         int j2 = nombreCapaEnMapa.LastIndexOf("\\", System.StringComparison.Ordinal);
                                         if (j2 != -1)
                                         {
-                                            nombreCapaEnMapa = nombreCapaEnMapa.Substring(j2);
+                                            nombreCapaEnMapa = nombreCapaEnMapa.Substring(j2 + 1);
                                         }
 
                                         // ahora comparo, si es True, existe en el Map y además van a exportar unos pocos features seleccionados
@@ -618,6 +625,16 @@ namespace CYTAVAN01Exportador
             {
                 this.todoOK = false;
 
+                // Cerramos el GML de salida para no dejarlo bloqueado
+                if (w != null)
+                {
+                    w.Close();
+                }
+                if (fs != null)
+                {
+                    fs.Close();
+                }
+
                 // Escribimos en el log el error
                 Logger.EscribirLog(System.DateTime.Now + "  -  " + ex.Message);
                 throw new ArgumentException(ex.Message);
@@ -670,7 +687,11 @@ namespace CYTAVAN01Exportador
             }
             finally
             {
-                document.Load(reader);
+                // Tras una cancelación no se cargan los nodos que quedan por leer
+                if (trackcancel.Continue())
+                {
+                    document.Load(reader);
+                }
                
                 reader.Close();
             }
@@ -989,9 +1010,9 @@ namespace CYTAVAN01Exportador
             // Antes de abrirlo comprobamos que el path recibido es un shapefile
             if (shapefilePath.ToUpperInvariant().EndsWith(".SHP").Equals(false))
             {
-                throw new System.ArgumentException(shapefilePath, 
+                throw new System.ArgumentException(
                     string.Format(System.Globalization.CultureInfo.InvariantCulture, 
-                    rm.GetString("shpNoValido"), shapefilePath));
+                    rm.GetString("shpNoValido"), shapefilePath), shapefilePath);
             }
 
             //Abrimos el shapefile a través de una FeatureClass
@@ -1078,7 +1099,7 @@ namespace CYTAVAN01Exportador
                                 int j2 = nombreCapaEnMapa.LastIndexOf("\\", System.StringComparison.Ordinal);
                                 if (j2 != -1)
                                 {
-                                    nombreCapaEnMapa = nombreCapaEnMapa.Substring(j2);
+                                    nombreCapaEnMapa = nombreCapaEnMapa.Substring(j2 + 1);
                                 }
 
                                 // ahora comparo, si es True, existe en el Map y además van a exportar unos pocos features seleccionados
@@ -1165,8 +1186,8 @@ namespace CYTAVAN01Exportador
                         pSpatialReference = pField.GeometryDef.SpatialReference;
 
                         // The EPSG factory code of each layer overwrites this field, so the last
-                        // layer's code is the one used for every geometry's srsName. A layer with
-                        // no known code gives "0".
+                        // layer's code is the one used for every geometry's srsName and for the
+                        // bounding box. A layer with no known code gives "0".
                         coordinateEspaciales = pSpatialReference.FactoryCode + "";
 
                         pFeatureCursor = pInputShapefile.Search(null, false);
@@ -1191,8 +1212,8 @@ namespace CYTAVAN01Exportador
 
                         Array.Resize(ref arrayNombreCapaShp, contadorNombresShp);                        
 
-                        // Para no pisar capas, añadimos fecha y hora, salida sin espacios
-                        nombreCapaSalidaShape = strNombreCapa.Replace(" ", "") + System.DateTime.Now.ToString().Replace(" ", "").Replace(":", "_").Replace("/", "_") + ".shp";
+                        // Para no pisar capas, añadimos su número, fecha y hora, salida sin espacios
+                        nombreCapaSalidaShape = strNombreCapa.Replace(" ", "") + "_" + contadorNombresShp + "_" + System.DateTime.Now.ToString().Replace(" ", "").Replace(":", "_").Replace("/", "_") + ".shp";
 
                         message.AddMessage("");
 
@@ -1405,7 +1426,7 @@ namespace CYTAVAN01Exportador
             writer.WriteStartElement("Envelope", "http://www.opengis.net/gml");
 
             // Escribimos el atributo SRS
-            writer.WriteAttributeString("srsName", "http://www.opengis.net/def/crs/EPSG/0/28530");
+            writer.WriteAttributeString("srsName", "http://www.opengis.net/def/crs/EPSG/0/" + coordinateEspacial);
 
 
             // Pasamos los datos a string
@@ -1982,7 +2003,7 @@ namespace CYTAVAN01Exportador
                 xmlDocument.Load(rutaXsd);
 
                 // Buscamos los complexType, y entre ellos el que se llama como la capa (p. ej. vtm_Type)
-                XmlNodeList xmlNodeList = xmlDocument.GetElementsByTagName("xs:complexType");
+                XmlNodeList xmlNodeList = xmlDocument.GetElementsByTagName("complexType", "http://www.w3.org/2001/XMLSchema");
 
                 // buscamos
                 XmlNode xmlNodoHijo = null;

@@ -52,6 +52,7 @@ namespace Exportador.Tests
             XElement raiz = XDocument.Load(gml).Root;
             Assert.Equal(Gml + "FeatureCollection", raiz.Name);
             XElement sobre = raiz.Element(Gml + "boundedBy").Element(Gml + "Envelope");
+            Assert.Equal("http://www.opengis.net/def/crs/EPSG/0/25830", (string)sobre.Attribute("srsName"));
             Assert.Equal("-5 0", (string)sobre.Element(Gml + "lowerCorner"));
             Assert.Equal("30 40", (string)sobre.Element(Gml + "upperCorner"));
             XElement[] entidades = raiz.Elements(Gml + "featureMember").Select(m => m.Elements().Single()).ToArray();
@@ -149,6 +150,27 @@ namespace Exportador.Tests
 
             Assert.Contains(Enumerable.Range(0, mensajes.Count).Select(mensajes.GetMessage),
                 m => m.Type == esriGPMessageType.esriGPMessageTypeAbort && m.Description == "Proceso cancelado por el usuario.");
+
+            // Y mientras se valida el GML escrito (octava consulta).
+            funcion = new CYTAVAN01ExportarGmlFunction();
+            mensajes = new GPMessagesClass();
+            funcion.Execute(Datos.Parametros(funcion, valvulas, xsd, Datos.Ruta(carpeta, "salida2.gml")), new Datos.CancelaTras(7), null, mensajes);
+
+            Assert.Equal("Proceso cancelado por el usuario.", mensajes.GetMessage(mensajes.Count - 1).Description);
+        }
+
+        [Fact]
+        public void UnEsquemaQueNoCompilaDejaElGmlCerrado()
+        {
+            string carpeta = Datos.CarpetaNueva();
+            string valvulas = Datos.Shapefile(carpeta, "valvulas", Prj, ("POINT (1 2)", Datos.Atributos(("diametro", 80.0))));
+            string xsd = Xsd(carpeta, Tipo("valvulas", "<xs:element name=\"diametro\" type=\"NoDeclarado\"/>"));
+            string gml = Datos.Ruta(carpeta, "salida.gml");
+            CYTAVAN01ExportarGmlFunction funcion = new CYTAVAN01ExportarGmlFunction();
+
+            Assert.Throws<System.ArgumentException>(() => funcion.Execute(Datos.Parametros(funcion, valvulas, xsd, gml), new TrackCancelClass(), null, new GPMessagesClass()));
+
+            new FileStream(gml, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
         }
     }
 }
