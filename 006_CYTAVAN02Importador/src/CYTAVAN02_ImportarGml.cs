@@ -446,7 +446,7 @@ namespace CYTAVAN02Importador
                                             string nombreCapa = inNombreFeatureClass.GetAsText();
                                             int posicionDirectorio = nombreCapa.LastIndexOf("\\", StringComparison.Ordinal);
                                             if (posicionDirectorio != -1)
-                                                nombreCapa = nombreCapa.Substring(posicionDirectorio);
+                                                nombreCapa = nombreCapa.Substring(posicionDirectorio + 1);
 
                                             // Equals is case-sensitive and ordinal, so names that
                                             // differ only in case do not match.
@@ -475,6 +475,7 @@ namespace CYTAVAN02Importador
                                                     // set. With nothing selected it returns no rows.
                                                     selectionSetPorDefecto.Search(null, false, out cursorFeaturesMapa);
                                                     int tamEnTablaActual = selectionSetPorDefecto.Count;
+                                                    if (Marshal.IsComObject(cursorFeaturesMapa)) Marshal.ReleaseComObject(cursorFeaturesMapa);
                                                 }
                                             }
                                         }
@@ -597,6 +598,11 @@ namespace CYTAVAN02Importador
                                                     // with no match are left empty.
                                                     appen.schema_type = "NO_TEST";
                                                     this.RunTool(appen, ref trackcancel);
+
+                                                    // Borramos la copia ya añadida
+                                                    Delete borrarCopia = new Delete();
+                                                    borrarCopia.in_data = outWorkspaceEnUso.GetAsText() + @"\" + this.nombreCapaSalidaShape;
+                                                    this.RunTool(borrarCopia, ref trackcancel);
                                                 }
                                                 else
                                                 {
@@ -634,13 +640,13 @@ namespace CYTAVAN02Importador
                                                 multiToPoint.in_features = inNombreFeatureClass.GetAsText();
                                                 // The exploded points go into a file geodatabase,
                                                 // and the append reads them from there.
-                                                multiToPoint.out_feature_class = gdbCreada + @"\" + nombreTabla + "_tmp";                         //Metemos esa capa en una GDB intermedia para poder hacer el append posteriormente.
+                                                multiToPoint.out_feature_class = gdbCreada + @"\" + nombreTabla.Replace(".shp", "") + "_tmp";                         //Metemos esa capa en una GDB intermedia para poder hacer el append posteriormente.
                                                 this.RunTool(multiToPoint, ref trackcancel);
 
                                                 //Append en base de datos
                                                 Append appen = new Append();
 
-                                                appen.inputs = gdbCreada + @"\" + nombreTabla + "_tmp";
+                                                appen.inputs = gdbCreada + @"\" + nombreTabla.Replace(".shp", "") + "_tmp";
                                                 appen.target = outWorkspaceEnUso.GetAsText() + @"\" + nombreTabla;
 
                                                 appen.schema_type = "NO_TEST";

@@ -76,6 +76,16 @@ namespace ESRI.ArcGIS.DataSourcesGDB
         protected override string NombreOid { get { return "OBJECTID"; } }
         protected override string NombreForma { get { return "SHAPE"; } }
 
+        /// <summary>En una geodatabase el nombre de una clase empieza por una letra y solo lleva letras, cifras y _.</summary>
+        internal override string NombreClase(string nombre)
+        {
+            if (!System.Text.RegularExpressions.Regex.IsMatch(nombre, "^[A-Za-z][A-Za-z0-9_]*$"))
+            {
+                throw new COMException("Nombre de clase no válido en la geodatabase: " + nombre);
+            }
+            return nombre;
+        }
+
         private string Fichero(string nombre)
         {
             return Path.Combine(Ruta, nombre + ".xml");
