@@ -39,7 +39,11 @@ namespace RenmeVel.Utilidades
             System.Threading.Thread.CurrentThread.CurrentUICulture = ObjCI;
 
             // RM is replaced on every call, and Traduce calls this for every control it visits, so
-            // the config file is reread once per control.
+            // the config file is reread once per control; the previous manager closes its files first.
+            if (RM != null)
+            {
+                RM.ReleaseAllResources();
+            }
             RM = ResourceManager.CreateFileBasedResourceManager("LanguageUTI", Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), null);
         }
 

@@ -46,7 +46,11 @@ namespace RenmeVel.DAO.Utilidades
             Thread.CurrentThread.CurrentCulture = ObjCI;
             Thread.CurrentThread.CurrentUICulture = ObjCI;
             // Resources are read from disk beside the executing assembly, not from embedded
-            // resources.
+            // resources; the previous manager closes its files first.
+            if (RM != null)
+            {
+                RM.ReleaseAllResources();
+            }
             RM = ResourceManager.CreateFileBasedResourceManager("LanguageDAO", System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), null);
 
         }
