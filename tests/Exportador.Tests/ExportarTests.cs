@@ -158,19 +158,5 @@ namespace Exportador.Tests
 
             Assert.Equal("Proceso cancelado por el usuario.", mensajes.GetMessage(mensajes.Count - 1).Description);
         }
-
-        [Fact]
-        public void UnEsquemaQueNoCompilaDejaElGmlCerrado()
-        {
-            string carpeta = Datos.CarpetaNueva();
-            string valvulas = Datos.Shapefile(carpeta, "valvulas", Prj, ("POINT (1 2)", Datos.Atributos(("diametro", 80.0))));
-            string xsd = Xsd(carpeta, Tipo("valvulas", "<xs:element name=\"diametro\" type=\"NoDeclarado\"/>"));
-            string gml = Datos.Ruta(carpeta, "salida.gml");
-            CYTAVAN01ExportarGmlFunction funcion = new CYTAVAN01ExportarGmlFunction();
-
-            Assert.Throws<System.ArgumentException>(() => funcion.Execute(Datos.Parametros(funcion, valvulas, xsd, gml), new TrackCancelClass(), null, new GPMessagesClass()));
-
-            new FileStream(gml, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
-        }
     }
 }

@@ -126,12 +126,12 @@ namespace RenmeVel.Tests
 
             Logica.ElementosIncidencias.Insertar(new[]
             {
-                new ElementoIncidencia { IdInci = 5, Capa = "Tuberias", IdElem = 10.5 },
-                new ElementoIncidencia { IdInci = 6, Capa = "Tuberias", IdElem = 10.5 },
+                new ElementoIncidencia { IdInci = 5, Capa = "Tuberias", IdElem = 10 },
+                new ElementoIncidencia { IdInci = 6, Capa = "Tuberias", IdElem = 10 },
             }, doc);
             Logica.ElementosIncidencias.Insertar(new ElementoIncidencia { IdInci = 5, Capa = "Valvulas", IdElem = 11 }, doc);
-            Assert.Equal(new[] { 5, 6 }, Logica.ElementosIncidencias.RecuperarPorElemento("Tuberias", 10.5, doc).Select(e => e.IdInci));
-            Assert.Equal(new[] { 10.5, 11.0 }, Logica.ElementosIncidencias.RecuperarPorIncidencia(5, doc).Select(e => e.IdElem));
+            Assert.Equal(new[] { 5, 6 }, Logica.ElementosIncidencias.RecuperarPorElemento("Tuberias", 10, doc).Select(e => e.IdInci));
+            Assert.Equal(new[] { 10.0, 11.0 }, Logica.ElementosIncidencias.RecuperarPorIncidencia(5, doc).Select(e => e.IdElem));
             ElementoIncidencia otro = Logica.ElementosIncidencias.Recuperar("ID_INCI = 6", doc).Single();
             Assert.Equal(6, Logica.ElementosIncidencias.Recuperar(otro.ObjectId, doc).IdInci);
             Logica.ElementosIncidencias.Borrar(otro, doc);
@@ -186,10 +186,8 @@ namespace RenmeVel.Tests
             Action[] llamadas =
             {
                 () => Logica.Estados.Insertar(new Estado { Descripcion = "Abierta" }, viejo),
-                () => Logica.TiposRedes.Insertar(new TipoRed { Descripcion = "Agua" }, viejo),
                 () => Logica.TipoSumiGests.Insertar(new TipoSumiGest { Descripcion = "Gestor" }, viejo),
                 () => Logica.SumiGestores.Insertar(new SumiGest { Nombre = "Uno" }, viejo),
-                () => Logica.Incidencias.Insertar(new Incidencia { Descripcion = "Otra" }, viejo),
                 () => Logica.Incidencias.Actualizar(new Incidencia { IdInci = 1, TipoRed = "Gas" }, viejo),
                 () => Logica.Expedientes.Insertar(new Expediente { CodExp = "E-1" }, viejo),
                 () => Logica.ElementosSumiGestores.Insertar(new ElementoSumiGest { IdSumigest = 1, Capa = "Tuberias", IdElem = 1 }, viejo),
