@@ -151,8 +151,8 @@ namespace CYTAVAN01Exportador
             {
                 if (e.Value.ToString() == "CYTAVAN01ExportarGmlFunction")
                 {
-                    Object obaArgumento2 = CYTAVAN01Exportador.Utilidades.Functions.GetFunctionName((IGPFunction)e.Key);
-                    pGPNameArray.Add(obaArgumento2);
+                    Object gpName = CYTAVAN01Exportador.Utilidades.Functions.GetFunctionName((IGPFunction)e.Key);
+                    pGPNameArray.Add(gpName);
                     return pGPNameArray as IEnumGPName;
                 }
             }

@@ -39,12 +39,12 @@ namespace CYTAVAN01Exportador
         //Declaraciones globales////////////////////////////
         private IFeature pFeatureCapaOrig;
         private int contadorBorrarShp;
-        private int contador2Shp;
+        private int contadorEscribirShp;
 
         private IWorkspaceFactory tempWorkspaceFactory = null;
         private IFeatureWorkspace tempFeatureWorkspace = null;
         
-        private static IGPMessages message2;
+        private static IGPMessages mensajesValidacion;
         private IGPUtilities GPUtils;
        
         // Guardamos el string con el sistema de referencia espacial (proyeccion)
@@ -174,7 +174,7 @@ namespace CYTAVAN01Exportador
             IFeatureClass pFeatClassInput;
 
             IDataset pDatastInput;
-            IDataset pDatastInput2 = null;
+            IDataset pDatastPadre = null;
 
             IQueryFilter pQF;
             bool existsInMap = false;
@@ -193,7 +193,7 @@ namespace CYTAVAN01Exportador
 
             // Params Shapefile a GML v31
             contador = 0;
-            contador2Shp = 0;
+            contadorEscribirShp = 0;
             contadorBorrarShp = 0;
 
             contadorEnvelopes = 0;
@@ -444,10 +444,10 @@ namespace CYTAVAN01Exportador
                                         // tengo que comparar la ruta de la capa en TOC con la ruta de la capa seleccionada en la tool
                                         string nombreCapaEnMapa = gpEntradaValue.GetAsText();
                                         // obtengo la ruta de la capa , para sacar el nombre del nombre de capa
-                                        int j2 = nombreCapaEnMapa.LastIndexOf("\\", System.StringComparison.Ordinal);
-                                        if (j2 != -1)
+                                        int posicionDirectorio = nombreCapaEnMapa.LastIndexOf("\\", System.StringComparison.Ordinal);
+                                        if (posicionDirectorio != -1)
                                         {
-                                            nombreCapaEnMapa = nombreCapaEnMapa.Substring(j2 + 1);
+                                            nombreCapaEnMapa = nombreCapaEnMapa.Substring(posicionDirectorio + 1);
                                         }
 
                                         // ahora comparo, si es True, existe en el Map y además van a exportar unos pocos features seleccionados
@@ -495,22 +495,22 @@ namespace CYTAVAN01Exportador
                                 message.AddMessage("");
 
                                 // Cogemos datos de nombre de capa
-                                pDatastInput2 = pFeatClassInput.FeatureDataset;
-                                if (pDatastInput2 == null)
+                                pDatastPadre = pFeatClassInput.FeatureDataset;
+                                if (pDatastPadre == null)
                                 {
-                                    pDatastInput2 = pFeatClassInput as IDataset;
+                                    pDatastPadre = pFeatClassInput as IDataset;
                                 }
 
                                 pDatastInput = pFeatClassInput as IDataset;
 
-                                if (pDatastInput2 != null && pDatastInput2.Workspace != null)
+                                if (pDatastPadre != null && pDatastPadre.Workspace != null)
                                 {
                                     this.esLineaPoligono = false;
 
                                     // The workspace type sets esShp and esArcSDE.
                                     // ProcesoEscribirGml uses esArcSDE to strip the qualified
                                     // name, and workspace types not listed here write nothing.
-                                    switch (pDatastInput2.Workspace.Type)
+                                    switch (pDatastPadre.Workspace.Type)
                                     {
                                         case esriWorkspaceType.esriFileSystemWorkspace:
                                             this.esShp = true;
@@ -575,7 +575,7 @@ namespace CYTAVAN01Exportador
                         Logger.EscribirLog(System.DateTime.Now + "  -  " + ex.Message);
                         throw new ArgumentException(ex.Message);
                     }
-                    pDatastInput2 = null;
+                    pDatastPadre = null;
                     pDatastInput = null;
                     pFeatClassInput = null;
 
@@ -650,7 +650,7 @@ namespace CYTAVAN01Exportador
         {
             // ValidationCallBack is static, so the message sink is passed to it through this
             // static field. Concurrent runs share this field.
-            message2 = message;
+            mensajesValidacion = message;
 
 
             // esta función debe lanzarse al final de todas las operaciones            
@@ -805,11 +805,11 @@ namespace CYTAVAN01Exportador
         {
             if (e.Severity == XmlSeverityType.Warning)
             {
-                message2.AddWarning("Warning: " + e.Message);
+                mensajesValidacion.AddWarning("Warning: " + e.Message);
             }
             else if (e.Severity == XmlSeverityType.Error)
             {
-                message2.AddMessage("Error: " + e.Message);
+                mensajesValidacion.AddMessage("Error: " + e.Message);
             }
         }
 
@@ -830,7 +830,7 @@ namespace CYTAVAN01Exportador
             todoOK = true;
             try
             {
-                int valorCompara2 = 0;
+                int contadorGeometrias = 0;
                 AoInitialize m_AoInitialize = new AoInitializeClass();
                 // The Basic license level matches the minimum product code declared in the
                 // constructor.
@@ -839,7 +839,7 @@ namespace CYTAVAN01Exportador
 
                 // En la clase IO de NTS es donde encontramos el XML Writer
                 // Solo necesario Write Geometry --> El bloq FeatureMembers debe ser construido por el usuario
-                GmlWriter gmlGisSharITWriter = new GmlWriter();
+                GmlWriter gmlWriter = new GmlWriter();
 
                 // Se usa para escribir el nombre del feature en el mensaje
                 strNombreCapa = pDatastInput.BrowseName;                
@@ -877,10 +877,10 @@ namespace CYTAVAN01Exportador
 
                 // Añadimos seguimiento de shapes temporales,  
                 // incrementaremos contador de shapefiles temporales
-                contador2Shp++;
+                contadorEscribirShp++;
 
                 // El nombre del shape final 
-                nombreCapaSalidaShape = arrayNombreCapaShp[contador2Shp - 1];
+                nombreCapaSalidaShape = arrayNombreCapaShp[contadorEscribirShp - 1];
 
                 rutaShp = ""; 
                 // The path uses the same folder and name that ExportToShp used in the first pass.
@@ -934,39 +934,39 @@ namespace CYTAVAN01Exportador
                             pTopOper4.Simplify();
                         }
                        
-                        IGeometryFactory3 gf2 = new GeometryEnvironmentClass() as IGeometryFactory3;
+                        IGeometryFactory3 gf = new GeometryEnvironmentClass() as IGeometryFactory3;
                         // WKB is the bridge from the ArcObjects geometry to the NTS geometry that
                         // GmlWriter can serialize.
-                        byte[] pWkBva2 = gf2.CreateWkbVariantFromGeometry(gisITgeom) as byte[];
+                        byte[] pWkBva = gf.CreateWkbVariantFromGeometry(gisITgeom) as byte[];
 
                         if (!trackcancel.Continue())
                         {
                             break;
                         }
 
-                        WKBReader wkReader3 = new WKBReader();
+                        WKBReader wkReader = new WKBReader();
 
-                        gisGeom = wkReader3.Read(pWkBva2);
+                        gisGeom = wkReader.Read(pWkBva);
 
                         // Primero creamos el featureMember
                         EscribirInicioFeature(w, message);
 
                         //Write GML
-                        gmlGisSharITWriter.Write(gisGeom, w, coordinateEspaciales);
+                        gmlWriter.Write(gisGeom, w, coordinateEspaciales);
 
                         //Write GML
                         EscribirFinFeature(w, pFeat, message);                                                          
 
-                        valorCompara2++;
+                        contadorGeometrias++;
 
                         // redimensionamos el array
-                        Array.Resize(ref geomArray, valorCompara2);
-                        geomArray[valorCompara2 - 1] = gisGeom;
+                        Array.Resize(ref geomArray, contadorGeometrias);
+                        geomArray[contadorGeometrias - 1] = gisGeom;
 
                         // arrayFeatures is grown by one element per feature, so memory grows
                         // linearly with the size of the layer.
-                        Array.Resize(ref arrayFeatures, valorCompara2);
-                        arrayFeatures[valorCompara2 - 1] = pFeat;
+                        Array.Resize(ref arrayFeatures, contadorGeometrias);
+                        arrayFeatures[contadorGeometrias - 1] = pFeat;
 
                         pFeat = pFcursor.NextFeature();                   
                     }
@@ -1042,12 +1042,12 @@ namespace CYTAVAN01Exportador
             ICursor pCur = null;
             ISpatialReference pSpatialReference;
             GeoAPI.Geometries.IGeometry[] geomArray = new GeoAPI.Geometries.IGeometry[1];
-            GeoAPI.Geometries.IGeometryCollection envelopInterno = null;
+            GeoAPI.Geometries.IGeometryCollection coleccionGeometrias = null;
             ITopologicalOperator pTopOper = null;
-            ESRI.ArcGIS.Geometry.IGeometry gisGeom = null;
-            GeoAPI.Geometries.IGeometry gisGeom2 = null;
+            ESRI.ArcGIS.Geometry.IGeometry gisITgeom = null;
+            GeoAPI.Geometries.IGeometry gisGeom = null;
             ITopologicalOperator4 pTopOper4 = null;
-            GeoAPI.Geometries.IEnvelope envelopInterno2 = null;
+            GeoAPI.Geometries.IEnvelope envelopInterno = null;
 
             contador = 0;
 
@@ -1058,16 +1058,16 @@ namespace CYTAVAN01Exportador
             IDataset pDatastInput;
 
             bool seleccionEnCapa = false;
-            bool estaEnMapa2 = false;
-            bool existsInMap2 = false;
+            bool estaEnMapa = false;
+            bool existsInMap = false;
 
             // Número de shapes temporales generados
             int contadorNombresShp = 0;
 
             for (int j = 0; j < gpValoresOrigen.Count; j++)
             {
-                estaEnMapa2 = false;
-                existsInMap2 = false;
+                estaEnMapa = false;
+                existsInMap = false;
                 validFeaturePath = false;
 
                 featureLayerGPValue = gpValoresOrigen.get_Value(j);
@@ -1088,24 +1088,24 @@ namespace CYTAVAN01Exportador
                             IEnumLayer pEnumLayer = this.GPUtils.GetMapLayers();
                             pTOC = pEnumLayer.Next();
 
-                            while (pTOC != null && !existsInMap2)
+                            while (pTOC != null && !existsInMap)
                             {
-                                estaEnMapa2 = true;
+                                estaEnMapa = true;
 
                                 // iteramos en las capas que hay en TOC y buscamos el nombre de la capa
                                 // tengo que comparar la ruta de la capa en TOC con la ruta de la capa seleccionada en la tool
                                 string nombreCapaEnMapa = featureLayerGPValue.GetAsText();
                                 // obtengo la ruta de la capa , para sacar el nombre del nombre de capa
-                                int j2 = nombreCapaEnMapa.LastIndexOf("\\", System.StringComparison.Ordinal);
-                                if (j2 != -1)
+                                int posicionDirectorio = nombreCapaEnMapa.LastIndexOf("\\", System.StringComparison.Ordinal);
+                                if (posicionDirectorio != -1)
                                 {
-                                    nombreCapaEnMapa = nombreCapaEnMapa.Substring(j2 + 1);
+                                    nombreCapaEnMapa = nombreCapaEnMapa.Substring(posicionDirectorio + 1);
                                 }
 
                                 // ahora comparo, si es True, existe en el Map y además van a exportar unos pocos features seleccionados
                                 if (nombreCapaEnMapa.Equals(pTOC.Name))
                                 {
-                                    existsInMap2 = true;
+                                    existsInMap = true;
                                 }
 
                                 pTOC = pEnumLayer.Next();
@@ -1113,9 +1113,9 @@ namespace CYTAVAN01Exportador
 
 
                             // recorre capas query.
-                            if (estaEnMapa2)
+                            if (estaEnMapa)
                             {
-                                if (existsInMap2)
+                                if (existsInMap)
                                 {
                                     // Comprueba si la capa seleccionada en parametros, tiene alguna instancia con selección
                                     pTOC = this.GPUtils.DecodeLayer(featureLayerGPValue);
@@ -1196,7 +1196,7 @@ namespace CYTAVAN01Exportador
                         // reset for each layer.
                         if (seleccionEnCapa)
                         {
-                            if (existsInMap2)
+                            if (existsInMap)
                             {
                                 pFeatureCursor = null;
                                 pFeatureCursor = (IFeatureCursor)pCur;
@@ -1265,16 +1265,16 @@ namespace CYTAVAN01Exportador
                                         // nothing is written to the file in this pass.
                                         fs.Seek(0, SeekOrigin.End);
 
-                                        gisGeom = pFeature.Shape;
+                                        gisITgeom = pFeature.Shape;
 
                                         //Simplifies the geometry.
-                                        pTopOper = gisGeom as ITopologicalOperator;
+                                        pTopOper = gisITgeom as ITopologicalOperator;
                                         pTopOper.Simplify();
 
-                                        if (gisGeom.GeometryType == esriGeometryType.esriGeometryPolygon)
+                                        if (gisITgeom.GeometryType == esriGeometryType.esriGeometryPolygon)
                                         {
                                             // Forzamos que el poligono tenga todos los vertices en la posicion correcta
-                                            IPolygon4 pPolygon = (IPolygon4)gisGeom;
+                                            IPolygon4 pPolygon = (IPolygon4)gisITgeom;
 
                                             pTopOper4 = pTopOper as ITopologicalOperator4;
                                             pTopOper4.IsKnownSimple = false;
@@ -1282,16 +1282,16 @@ namespace CYTAVAN01Exportador
                                         }
 
                                         IGeometryFactory3 gf = new GeometryEnvironmentClass() as IGeometryFactory3;
-                                        byte[] pWkBva = gf.CreateWkbVariantFromGeometry(gisGeom) as byte[];
+                                        byte[] pWkBva = gf.CreateWkbVariantFromGeometry(gisITgeom) as byte[];
 
-                                        WKBReader wkReader3 = new WKBReader();
-                                        gisGeom2 = wkReader3.Read(pWkBva);
+                                        WKBReader wkReader = new WKBReader();
+                                        gisGeom = wkReader.Read(pWkBva);
 
                                         contador++;
 
                                         // redimensionamos el array
                                         Array.Resize(ref geomArray, contador);
-                                        geomArray[contador - 1] = gisGeom2;
+                                        geomArray[contador - 1] = gisGeom;
 
                                         // guardamos el siguiente feature del cursor
                                         pFeature = pFeatureCursor.NextFeature();
@@ -1301,12 +1301,12 @@ namespace CYTAVAN01Exportador
                                     if (Marshal.IsComObject(pFeatureCursor)) Marshal.ReleaseComObject(pFeatureCursor);
 
                                     // Creamos un envelope y 
-                                    envelopInterno = new GisSharpBlog.NetTopologySuite.Geometries.GeometryCollection(geomArray);
-                                    envelopInterno2 = envelopInterno.EnvelopeInternal;
+                                    coleccionGeometrias = new GisSharpBlog.NetTopologySuite.Geometries.GeometryCollection(geomArray);
+                                    envelopInterno = coleccionGeometrias.EnvelopeInternal;
 
                                     contadorEnvelopes++;
                                     Array.Resize(ref arrayEnvelop, contadorEnvelopes);
-                                    arrayEnvelop[contadorEnvelopes - 1] = envelopInterno2;
+                                    arrayEnvelop[contadorEnvelopes - 1] = envelopInterno;
                                     
                                 }
                             }
@@ -1430,14 +1430,14 @@ namespace CYTAVAN01Exportador
 
 
             // Pasamos los datos a string
-            String minmacaShapeXmin = minX.ToString(System.Globalization.CultureInfo.InvariantCulture);
-            String minmacaShapeYmin = minY.ToString(System.Globalization.CultureInfo.InvariantCulture);
-            String minmacaShapeXmax = maxX.ToString(System.Globalization.CultureInfo.InvariantCulture);
-            String minmacaShapeYmax = maxY.ToString(System.Globalization.CultureInfo.InvariantCulture);
+            String cadenaXmin = minX.ToString(System.Globalization.CultureInfo.InvariantCulture);
+            String cadenaYmin = minY.ToString(System.Globalization.CultureInfo.InvariantCulture);
+            String cadenaXmax = maxX.ToString(System.Globalization.CultureInfo.InvariantCulture);
+            String cadenaYmax = maxY.ToString(System.Globalization.CultureInfo.InvariantCulture);
 
             // lowerCorner and upperCorner are "x y" pairs separated by a space, as GML requires.
-            writer.WriteElementString("gml", "lowerCorner", "http://www.opengis.net/gml", minmacaShapeXmin.ToString().Replace(",", ".") + " " + minmacaShapeYmin.ToString().Replace(",", "."));
-            writer.WriteElementString("gml", "upperCorner", "http://www.opengis.net/gml", minmacaShapeXmax.ToString().Replace(",", ".") + " " + minmacaShapeYmax.ToString().Replace(",", "."));
+            writer.WriteElementString("gml", "lowerCorner", "http://www.opengis.net/gml", cadenaXmin.ToString().Replace(",", ".") + " " + cadenaYmin.ToString().Replace(",", "."));
+            writer.WriteElementString("gml", "upperCorner", "http://www.opengis.net/gml", cadenaXmax.ToString().Replace(",", ".") + " " + cadenaYmax.ToString().Replace(",", "."));
 
             // Cerramos bloq <gml enevelope>
             writer.WriteEndElement();
@@ -1475,7 +1475,7 @@ namespace CYTAVAN01Exportador
 
             string clave, valor;
 
-            IField field3 = null;
+            IField fieldShp = null;
             IField fieldOrig = null;
 
             // Esta es la posicion del campo en la capa original
@@ -1500,19 +1500,19 @@ namespace CYTAVAN01Exportador
 
                 // Comprobamos que los campos no sean Geometry u OID, ya que el XSD no suele llevarlos
                 // y es necesario omitirlos para que no fallen
-                field3 = pFeat.Fields.get_Field(j);
-                if ((!(field3.Type == esriFieldType.esriFieldTypeGeometry) && !(field3.Type == esriFieldType.esriFieldTypeOID)))
+                fieldShp = pFeat.Fields.get_Field(j);
+                if ((!(fieldShp.Type == esriFieldType.esriFieldTypeGeometry) && !(fieldShp.Type == esriFieldType.esriFieldTypeOID)))
                 {
                     if (pFeatureCapaOrig.Fields.get_Field(posicionListCampoXSD) != null)
                     {
                         fieldOrig = pFeatureCapaOrig.Fields.get_Field(posicionListCampoXSD);
 
                         // Clave es el nombre del campo en el shape (truncado), valor es el nombre del campo original
-                        if (field3.Name.Length >= 8)
+                        if (fieldShp.Name.Length >= 8)
                         {
-                            if (fieldOrig.Name.Contains(field3.Name.Substring(0, 8)))
+                            if (fieldOrig.Name.Contains(fieldShp.Name.Substring(0, 8)))
                             {
-                                clave = field3.Name;
+                                clave = fieldShp.Name;
                                 valor = fieldOrig.Name;
                                 // The map is cleared for each feature, and a class has unique
                                 // field names, so Add never sees a repeated key.
@@ -1521,9 +1521,9 @@ namespace CYTAVAN01Exportador
                         }
                         else
                         {
-                            if (fieldOrig.Name.Contains(field3.Name))
+                            if (fieldOrig.Name.Contains(fieldShp.Name))
                             {
-                                clave = field3.Name;
+                                clave = fieldShp.Name;
                                 valor = fieldOrig.Name;
                                 diccionario.Add(clave, valor);
                             }
@@ -1769,7 +1769,7 @@ namespace CYTAVAN01Exportador
                 #region Create new GP Parameter
 
                 // Creamos un parámetro
-                IGPParameterEdit3 paramMultiValue = new GPParameterClass();
+                IGPParameterEdit3 gpParameter = new GPParameterClass();
 
                 // Creamos un tipo de composite para guardar los tipos
                 IGPCompositeDataType paramDataTypeComp = new GPCompositeDataTypeClass();
@@ -1785,94 +1785,94 @@ namespace CYTAVAN01Exportador
                 paramMultivalueType.MemberDataType = paramDataTypeComp as IGPDataType;
 
                 // Guardamos el tipo de multivalor en el multivalor.
-                paramMultiValue.DataType = paramMultivalueType as IGPDataType;
+                gpParameter.DataType = paramMultivalueType as IGPDataType;
 
                 //Nos guardamos la direccion 
-                paramMultiValue.Direction = esriGPParameterDirection.esriGPParameterDirectionInput;
+                gpParameter.Direction = esriGPParameterDirection.esriGPParameterDirectionInput;
 
                 //Display alias.
-                paramMultiValue.DisplayName = (rm.GetString("entrada"));
+                gpParameter.DisplayName = (rm.GetString("entrada"));
 
-                paramMultiValue.Enabled = true;
+                gpParameter.Enabled = true;
 
                 // Le asignamos un nombre como si se tratara de una property
-                paramMultiValue.Name = (rm.GetString("capas"));
+                gpParameter.Name = (rm.GetString("capas"));
 
-                paramMultiValue.ParameterType = esriGPParameterType.esriGPParameterTypeRequired;
+                gpParameter.ParameterType = esriGPParameterType.esriGPParameterTypeRequired;
                 #endregion
 
 
                 // Añadimos el multivalor
-                paramArray.Add(paramMultiValue);
+                paramArray.Add(gpParameter);
 
 
                 //Schema XSD
                 #region Create new GP Parameter
 
-                paramMultiValue = new GPParameterClass();
+                gpParameter = new GPParameterClass();
 
                 // IGPDataType tratamiento de ficheros. Fichero de entrada.
                 IDEFileType deFileType = new DEFileTypeClass();
 
-                paramMultiValue.DataType = deFileType as IGPDataType;
+                gpParameter.DataType = deFileType as IGPDataType;
 
 
                 // The file domain limits the picker to .xsd files.
                 IGPFileDomain pFileDomain = new GPFileDomainClass();
                 String pFileDomainStr = "xsd";
                 pFileDomain.AddType(pFileDomainStr);
-                paramMultiValue.Domain = pFileDomain as IGPDomain;
+                gpParameter.Domain = pFileDomain as IGPDomain;
 
                 //Nos guardamos la direccion 
-                paramMultiValue.Direction = esriGPParameterDirection.esriGPParameterDirectionInput;
+                gpParameter.Direction = esriGPParameterDirection.esriGPParameterDirectionInput;
 
                 //Display alias.
-                paramMultiValue.DisplayName = (rm.GetString("xsd"));
+                gpParameter.DisplayName = (rm.GetString("xsd"));
 
-                paramMultiValue.Enabled = true;
+                gpParameter.Enabled = true;
 
                 // Le asignamos un nombre como si se tratara de una property
-                paramMultiValue.Name = (rm.GetString("Fichero"));
+                gpParameter.Name = (rm.GetString("Fichero"));
 
-                paramMultiValue.ParameterType = esriGPParameterType.esriGPParameterTypeRequired;
+                gpParameter.ParameterType = esriGPParameterType.esriGPParameterTypeRequired;
                 #endregion
 
                 // Añadimos el nuevo alias de entrada 
-                paramArray.Add(paramMultiValue);
+                paramArray.Add(gpParameter);
 
 
                 #region Create new GP Parameter
 
-                paramMultiValue = new GPParameterClass();
+                gpParameter = new GPParameterClass();
 
                 // IGPDataType tratamiento de ficheros. Fichero de salida.
                 IDEFileType rutaFileType = new DEFileTypeClass();
 
-                paramMultiValue.DataType = rutaFileType as IGPDataType;
+                gpParameter.DataType = rutaFileType as IGPDataType;
 
                 // Domain Str
-                IGPFileDomain pFileDomain2 = new GPFileDomainClass();
+                IGPFileDomain pFileDomainGml = new GPFileDomainClass();
                 // The output picker is limited to .gml files.
-                String pFileDomainStr2 = "gml";
-                pFileDomain2.AddType(pFileDomainStr2);
-                paramMultiValue.Domain = pFileDomain2 as IGPDomain;
+                String pFileDomainStrGml = "gml";
+                pFileDomainGml.AddType(pFileDomainStrGml);
+                gpParameter.Domain = pFileDomainGml as IGPDomain;
 
                 //Nos guardamos la direccion 
-                paramMultiValue.Direction = esriGPParameterDirection.esriGPParameterDirectionOutput;
+                gpParameter.Direction = esriGPParameterDirection.esriGPParameterDirectionOutput;
 
                 //Display alias.
-                paramMultiValue.DisplayName = (rm.GetString("rutaGML"));
+                gpParameter.DisplayName = (rm.GetString("rutaGML"));
 
-                paramMultiValue.Enabled = true;
+                gpParameter.Enabled = true;
 
                 // Le asignamos un nombre como si se tratara de una property
-                paramMultiValue.Name = (rm.GetString("Ruta"));
+                gpParameter.Name = (rm.GetString("Ruta"));
 
-                paramMultiValue.ParameterType = esriGPParameterType.esriGPParameterTypeRequired;
+                gpParameter.ParameterType = esriGPParameterType.esriGPParameterTypeRequired;
                 #endregion
 
                 // Añadimos el nuevo alias de entrada 
-                paramArray.Add(paramMultiValue);
+                paramArray.Add(gpParameter);
 
 
                 return paramArray;
