@@ -863,7 +863,6 @@ namespace CYTAVAN01Exportador
                 // Si hay selección en la capa, usamos el cursor de la selección
                 if (haySeleccionENCapas)
                 {               
-                    pFcursor = null;
                     pFcursor = (IFeatureCursor)pCur;                
                 }
                 
@@ -882,7 +881,6 @@ namespace CYTAVAN01Exportador
                 // El nombre del shape final 
                 nombreCapaSalidaShape = arrayNombreCapaShp[contadorEscribirShp - 1];
 
-                rutaShp = ""; 
                 // The path uses the same folder and name that ExportToShp used in the first pass.
                 rutaShp = pathDestino + "\\" + nombreCapaSalidaShape;
 
@@ -1198,14 +1196,11 @@ namespace CYTAVAN01Exportador
                         {
                             if (existsInMap)
                             {
-                                pFeatureCursor = null;
                                 pFeatureCursor = (IFeatureCursor)pCur;
                             }
                         }
 
                         pFeature = pFeatureCursor.NextFeature();
-
-                        rutaShpEntrada.LastIndexOf(".", System.StringComparison.Ordinal);
 
                         // Cada Vez que generemos un SHP temporal, incrementamos contador
                         contadorNombresShp++;
@@ -1274,8 +1269,6 @@ namespace CYTAVAN01Exportador
                                         if (gisITgeom.GeometryType == esriGeometryType.esriGeometryPolygon)
                                         {
                                             // Forzamos que el poligono tenga todos los vertices en la posicion correcta
-                                            IPolygon4 pPolygon = (IPolygon4)gisITgeom;
-
                                             pTopOper4 = pTopOper as ITopologicalOperator4;
                                             pTopOper4.IsKnownSimple = false;
                                             pTopOper4.Simplify();
@@ -1370,10 +1363,10 @@ namespace CYTAVAN01Exportador
 
             writer.Namespaces = true;
             writer.WriteStartDocument();
-            writer.WriteStartElement("gml", "FeatureCollection", "http://www.opengis.net/gml");
+            writer.WriteStartElement(GMLElements.gmlPrefix, "FeatureCollection", GMLElements.gmlNS);
             writer.WriteAttributeString("xmlns:app", configNamespace);
-            writer.WriteAttributeString("xmlns:xsi", "http://www.w3.org/2001/XMLSchema-instance");
-            writer.WriteAttributeString("xmlns:xlink", "http://www.w3.org/1999/xlink");
+            writer.WriteAttributeString("xmlns:xsi", GMLElements.gmlXmlInstance);
+            writer.WriteAttributeString("xmlns:xlink", GMLElements.gmlXLink);
             writer.WriteAttributeString("xsi:schemaLocation", configNamespace + " " + configNamespace + "/" + nombreEsquema);
             // Indentation is set after the root start tag, so it applies only from the child
             // elements onwards.
@@ -1404,7 +1397,7 @@ namespace CYTAVAN01Exportador
             {
                 // The tool runs with the cancel tracker of the main process, and any tool failure
                 // marks the run as failed and is rethrown.
-                IGeoProcessorResult results = (IGeoProcessorResult)GP.Execute(process, TC);
+                GP.Execute(process, TC);
                 GP.ClearMessages();
             }
             catch (Exception ex)
@@ -1420,13 +1413,13 @@ namespace CYTAVAN01Exportador
                                 double minX, double minY, double maxX, double maxY)
         {
             // Escribimos inicio del bloq <gml boundedBy>
-            writer.WriteStartElement("boundedBy", "http://www.opengis.net/gml");
+            writer.WriteStartElement("boundedBy", GMLElements.gmlNS);
 
             // Escribimos <gml Envelope>
-            writer.WriteStartElement("Envelope", "http://www.opengis.net/gml");
+            writer.WriteStartElement("Envelope", GMLElements.gmlNS);
 
             // Escribimos el atributo SRS
-            writer.WriteAttributeString("srsName", "http://www.opengis.net/def/crs/EPSG/0/" + coordinateEspacial);
+            writer.WriteAttributeString(GMLElements.srsName, "http://www.opengis.net/def/crs/EPSG/0/" + coordinateEspacial);
 
 
             // Pasamos los datos a string
@@ -1436,8 +1429,8 @@ namespace CYTAVAN01Exportador
             String cadenaYmax = maxY.ToString(System.Globalization.CultureInfo.InvariantCulture);
 
             // lowerCorner and upperCorner are "x y" pairs separated by a space, as GML requires.
-            writer.WriteElementString("gml", "lowerCorner", "http://www.opengis.net/gml", cadenaXmin.ToString().Replace(",", ".") + " " + cadenaYmin.ToString().Replace(",", "."));
-            writer.WriteElementString("gml", "upperCorner", "http://www.opengis.net/gml", cadenaXmax.ToString().Replace(",", ".") + " " + cadenaYmax.ToString().Replace(",", "."));
+            writer.WriteElementString(GMLElements.gmlPrefix, "lowerCorner", GMLElements.gmlNS, cadenaXmin.Replace(",", ".") + " " + cadenaYmin.Replace(",", "."));
+            writer.WriteElementString(GMLElements.gmlPrefix, "upperCorner", GMLElements.gmlNS, cadenaXmax.Replace(",", ".") + " " + cadenaYmax.Replace(",", "."));
 
             // Cerramos bloq <gml enevelope>
             writer.WriteEndElement();
@@ -1451,10 +1444,10 @@ namespace CYTAVAN01Exportador
             string configNamespace = CargarConfigXmlSchema(message);
 
             // Escribimos inicio del bloq featureMember
-            writer.WriteStartElement("featureMember", "http://www.opengis.net/gml");
+            writer.WriteStartElement("featureMember", GMLElements.gmlNS);
 
             // Escribimos el elemento de Features con el nombre de la capa
-            writer.WriteStartElement("app", strNombreCapa, configNamespace);
+            writer.WriteStartElement(GMLElements.gmlCampos, strNombreCapa, configNamespace);
 
             // Bloqueo the_geom
             writer.WriteStartElement("the_geom", configNamespace);
@@ -1819,8 +1812,7 @@ namespace CYTAVAN01Exportador
 
                 // The file domain limits the picker to .xsd files.
                 IGPFileDomain pFileDomain = new GPFileDomainClass();
-                String pFileDomainStr = "xsd";
-                pFileDomain.AddType(pFileDomainStr);
+                pFileDomain.AddType("xsd");
                 gpParameter.Domain = pFileDomain as IGPDomain;
 
                 //Nos guardamos la direccion 
@@ -1853,8 +1845,7 @@ namespace CYTAVAN01Exportador
                 // Domain Str
                 IGPFileDomain pFileDomainGml = new GPFileDomainClass();
                 // The output picker is limited to .gml files.
-                String pFileDomainStrGml = "gml";
-                pFileDomainGml.AddType(pFileDomainStrGml);
+                pFileDomainGml.AddType("gml");
                 gpParameter.Domain = pFileDomainGml as IGPDomain;
 
                 //Nos guardamos la direccion 

@@ -27,8 +27,7 @@ namespace CYTAVAN01Exportador.Utilidades
             IGPFunctionName functionName = new GPFunctionNameClass();
             functionName.MinimumProduct = minProductCode;
 
-            IGPName gpName = default(IGPName);
-            gpName = functionName as IGPName;
+            IGPName gpName = functionName as IGPName;
             gpName.Category = sCategory;
             gpName.Description = sDescription;
             gpName.DisplayName = gpFunction.DisplayName;
