@@ -275,11 +275,11 @@ namespace CYTAVAN02Importador
             IDataset outWorkspaceFromDB = null;                     //Espacio de trabajo de salida (base de datos)
             IGPValue outValue = null;                               //Dataset de salida (ruta física del espacio de trabajo de salida + nombre del dataset de salida)
             IGPParameter gpParam;
-            IGPValue inParam_1 = null;
+            IGPValue inCapas = null;
             IGPValue inNombreFeatureClass = null;
             IFeatureClass inputFeatureClassOpen;
             IQueryFilter queryFilter;
-            IGPMultiValue gpMulitValues = null;                     //Parámetro de entrada de tipo multivalor (Lista de FeatureLayers de entrada)
+            IGPMultiValue gpMultiValues = null;                     //Parámetro de entrada de tipo multivalor (Lista de FeatureLayers de entrada)
             bool flagRutaSalidaCorrecta = false;
             // Only read inside this block. The map search below just fills the cursor.
             ICursor cursorFeaturesMapa = null;                      //Si se necesita actualizar alguna capa existente en el mapa, este cursor almacenará los features de DICHA CAPA en el mapa actual.
@@ -351,9 +351,9 @@ namespace CYTAVAN02Importador
                 gpParam = paramvalues.get_Element(0) as IGPParameter;
 
                 //// 1) Coge el valor del parámetro
-                inParam_1 = gpParam.Value;
-                if (inParam_1 is IGPVariable)
-                    inParam_1 = GPUtils.UnpackGPValue(inParam_1);
+                inCapas = gpParam.Value;
+                if (inCapas is IGPVariable)
+                    inCapas = GPUtils.UnpackGPValue(inCapas);
 
                 #endregion
 
@@ -401,10 +401,10 @@ namespace CYTAVAN02Importador
 
                     // ParameterInfo declares parameter 0 as a multivalue of feature layers, which
                     // is why this cast holds.
-                    gpMulitValues = (IGPMultiValue)inParam_1;
+                    gpMultiValues = (IGPMultiValue)inCapas;
 
                     //Bucle que permite repetir la operación con todas las capas de entrada.
-                    for (int j = 0; j < gpMulitValues.Count; j++)
+                    for (int j = 0; j < gpMultiValues.Count; j++)
                     {
                         // Cancelling is checked before each layer. Layers already written stay in
                         // the destination.
@@ -414,7 +414,7 @@ namespace CYTAVAN02Importador
                             break;
                         }
                      
-                        inNombreFeatureClass = gpMulitValues.get_Value(j);
+                        inNombreFeatureClass = gpMultiValues.get_Value(j);
                         
                         //OBTIENE LA RUTA FÍSICA DE LA CAPA.
                         string rutaLogica = inNombreFeatureClass.GetAsText();
@@ -730,29 +730,29 @@ namespace CYTAVAN02Importador
             {
                 IField fieldPart;
                 IField fieldPart1;
-                int intPos3;
+                int posicionCampo;
 
                 //PARA CUANDO LA SALIDA SEAN GMLS O GPE, BORRAR CAMPOS
                 //Campo 1, gml_id.
-                intPos3 = outputFeatureClass.Fields.FindField("gml_id");
-                if (intPos3 != -1)
+                posicionCampo = outputFeatureClass.Fields.FindField("gml_id");
+                if (posicionCampo != -1)
                 {
-                    fieldPart = outputFeatureClass.Fields.get_Field(intPos3);
+                    fieldPart = outputFeatureClass.Fields.get_Field(posicionCampo);
                     outputFeatureClass.DeleteField(fieldPart);
                 }
 
 
                 // The full name is looked up first and replaced by the truncated one only for
                 // shapefile outputs.
-                intPos3 = outputFeatureClass.Fields.FindField("gml_geometry_property");
+                posicionCampo = outputFeatureClass.Fields.FindField("gml_geometry_property");
                 // Shapefile (dBase) field names are cut to 10 characters, so
                 // "gml_geometry_property" shows up as "gml_geomet" in a shapefile output.
                 if (posicionSHP != -1)
-                    intPos3 = outputFeatureClass.Fields.FindField("gml_geomet");
+                    posicionCampo = outputFeatureClass.Fields.FindField("gml_geomet");
                 
-                if (intPos3 != -1)
+                if (posicionCampo != -1)
                 {
-                    fieldPart1 = outputFeatureClass.Fields.get_Field(intPos3);
+                    fieldPart1 = outputFeatureClass.Fields.get_Field(posicionCampo);
                     outputFeatureClass.DeleteField(fieldPart1);
                 }
             }
@@ -908,7 +908,7 @@ namespace CYTAVAN02Importador
             {
                 // Parameter order is a contract: Execute reads element 0 as the input layers, 1 as
                 // the destination and 2 as the derived output.
-                IGPUtilities pGPUtilities3 = new GPUtilitiesClass();
+                IGPUtilities pGPUtil = new GPUtilitiesClass();
                 IArray esriParameters = new ArrayClass();
 
                 #region inputParameters
@@ -960,12 +960,12 @@ namespace CYTAVAN02Importador
                 // SetAsText.
                 pOutputParam.ParameterType = esriGPParameterType.esriGPParameterTypeDerived;
 
-                IGPFeatureSchema pFeatureSchema2 = new GPFeatureSchemaClass();
-                IGPSchema schema2 = (IGPSchema)pFeatureSchema2;
+                IGPFeatureSchema pFeatureSchema = new GPFeatureSchemaClass();
+                IGPSchema schema = (IGPSchema)pFeatureSchema;
                 // CloneDependency gives the derived output the schema of the parameter it depends
                 // on.
-                schema2.CloneDependency = true;
-                pOutputParam.Schema = pFeatureSchema2 as IGPSchema;
+                schema.CloneDependency = true;
+                pOutputParam.Schema = pFeatureSchema as IGPSchema;
 
                 //Comprobar si la capa de salida tiene que actualizarse
                 pOutputParam.AddDependency(rm.GetString("capas"));
@@ -998,7 +998,7 @@ namespace CYTAVAN02Importador
         {
             //INICIO DEL MÉTODO
             IGPMessages message = new GPMessagesClass();
-            IGPUtilities pGPutils3 = new GPUtilitiesClass();
+            IGPUtilities pGPUtil = new GPUtilitiesClass();
             IGPParameter paramGPInput;
             IGPValue inValue;
             IGPValue inValueGeodatabase = null;
@@ -1010,14 +1010,14 @@ namespace CYTAVAN02Importador
                 inValue = paramGPInput.Value;
                 if (inValue is IGPVariable)
                 {
-                    inValue = pGPutils3.UnpackGPValue(inValue);
+                    inValue = pGPUtil.UnpackGPValue(inValue);
                     // Both calls validate the whole parameter array. The message from the later
                     // call replaces the earlier one.
-                    message = pGPutils3.InternalValidate(paramvalues, paramvalues, false, true, envMgr);
+                    message = pGPUtil.InternalValidate(paramvalues, paramvalues, false, true, envMgr);
                 }
                 else
                 {
-                    message = pGPutils3.InternalValidate(paramvalues, paramvalues, false, false, envMgr);
+                    message = pGPUtil.InternalValidate(paramvalues, paramvalues, false, false, envMgr);
                 }
 
                 //comprobar output y comprobar licencias
@@ -1025,12 +1025,12 @@ namespace CYTAVAN02Importador
                 inValueGeodatabase = paramGPInput.Value;
                 if (inValueGeodatabase is IGPVariable)
                 {
-                    inValueGeodatabase = pGPutils3.UnpackGPValue(inValueGeodatabase);
-                    message = pGPutils3.InternalValidate(paramvalues, paramvalues, false, true, envMgr);
+                    inValueGeodatabase = pGPUtil.UnpackGPValue(inValueGeodatabase);
+                    message = pGPUtil.InternalValidate(paramvalues, paramvalues, false, true, envMgr);
                 }
                 else
                 {
-                    message = pGPutils3.InternalValidate(paramvalues, paramvalues, false, false, envMgr);
+                    message = pGPUtil.InternalValidate(paramvalues, paramvalues, false, false, envMgr);
                 }
 
                 switch (workspaceType)
