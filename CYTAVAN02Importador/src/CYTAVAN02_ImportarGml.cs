@@ -200,21 +200,15 @@ namespace CYTAVAN02Importador
             // the culture below.
             General.cargarConfigXML();
             //INICIO DEL MÉTODO
-            try
-            {
-                // The culture name is the configured value followed by "-ES". An unknown name
-                // throws, and the empty finally does not catch it, so construction fails.
-                objCI =
-                new System.Globalization.CultureInfo(General.IdiomaEUES + "-ES");
-                Thread.CurrentThread.CurrentCulture = objCI;
-                Thread.CurrentThread.CurrentUICulture = objCI;
-                // Resources come from "Language" files beside the assembly. rm has to exist before
-                // line 202 and before any display name or parameter is built.
-                rm = ResourceManager.CreateFileBasedResourceManager("Language", System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), null);
-            }
-            finally
-            {
-            }
+            // The culture name is the configured value followed by "-ES". An unknown name
+            // throws, so construction fails.
+            objCI =
+            new System.Globalization.CultureInfo(General.IdiomaEUES + "-ES");
+            Thread.CurrentThread.CurrentCulture = objCI;
+            Thread.CurrentThread.CurrentUICulture = objCI;
+            // Resources come from "Language" files beside the assembly. rm has to exist before
+            // the description below is read and before any display name or parameter is built.
+            rm = ResourceManager.CreateFileBasedResourceManager("Language", System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), null);
             //****************************
             //Inicio Variables 
             m_category = "GML";
@@ -474,7 +468,6 @@ namespace CYTAVAN02Importador
                                                     // The cursor covers the layer's current selection
                                                     // set. With nothing selected it returns no rows.
                                                     selectionSetPorDefecto.Search(null, false, out cursorFeaturesMapa);
-                                                    int tamEnTablaActual = selectionSetPorDefecto.Count;
                                                     if (Marshal.IsComObject(cursorFeaturesMapa)) Marshal.ReleaseComObject(cursorFeaturesMapa);
                                                 }
                                             }
@@ -491,9 +484,6 @@ namespace CYTAVAN02Importador
                                     // class itself supplies the workspace.
                                     if (datasetPadre == null)
                                         datasetPadre = (IDataset)inputFeatureClassOpen;
-
-                                    IDataset datasetHijo =
-                                        (IDataset) inputFeatureClassOpen;
 
                                     #region appendFeatures
                                     if (datasetPadre != null && datasetPadre.Workspace != null)
@@ -789,10 +779,8 @@ namespace CYTAVAN02Importador
         {
             try
             {
-                IGeoProcessorResult results;
-                results = (IGeoProcessorResult)GP.Execute(process, TC);
-                // Messages are cleared after each tool so they do not pile up across layers. The
-                // result object is not read.
+                GP.Execute(process, TC);
+                // Messages are cleared after each tool so they do not pile up across layers.
                 GP.ClearMessages();
             }
 

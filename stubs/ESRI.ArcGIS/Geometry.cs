@@ -28,10 +28,6 @@ namespace ESRI.ArcGIS.Geometry
         void Expand(double dx, double dy, bool asRatio);
     }
 
-    public interface IPolygon4 : IGeometry
-    {
-    }
-
     public interface ITopologicalOperator
     {
         void Simplify();
@@ -73,7 +69,7 @@ namespace ESRI.ArcGIS.Geometry
     /// <summary>
     /// Geometría (punto, multipunto, polilínea o polígono) sobre una geometría de NetTopologySuite.
     /// </summary>
-    public class Geometria : IGeometry, IPolygon4, ITopologicalOperator4
+    public class Geometria : IGeometry, ITopologicalOperator4
     {
         public NTS.Geometry Base { get; private set; }
 

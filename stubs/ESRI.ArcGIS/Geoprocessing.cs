@@ -18,7 +18,6 @@ namespace ESRI.ArcGIS.Geoprocessing
 
     public interface IGPEnvironmentManager { }
     public interface IEnumGPEnvironment { }
-    public interface IGeoProcessorResult { }
 
     public interface IGPFunction
     {

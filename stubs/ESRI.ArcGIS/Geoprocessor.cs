@@ -17,8 +17,6 @@ namespace ESRI.ArcGIS.Geoprocessor
 
     public class Geoprocessor
     {
-        private class Resultado : Geoprocessing.IGeoProcessorResult { }
-
         public bool OverwriteOutput { get; set; }
         public bool AddOutputsToMap { get; set; }
         public bool LogHistory { get; set; }
@@ -37,7 +35,7 @@ namespace ESRI.ArcGIS.Geoprocessor
             {
                 throw new COMException(ex.Message, ex);
             }
-            return new Resultado();
+            return null;
         }
     }
 }
