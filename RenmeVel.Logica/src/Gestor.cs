@@ -49,7 +49,7 @@ namespace RenmeVel.Logica
         public static void Borrar(SumiGest sumigest, IMxDocument pMXDoc)
         {
             RenmeVel.DAO.SumiGestores sumiGestsDAL = new RenmeVel.DAO.SumiGestores(pMXDoc);
-            sumiGestsDAL.Borrar(sumigest); ;
+            sumiGestsDAL.Borrar(sumigest);
         }
 
         public static void Borrar(System.Collections.Generic.IEnumerable<SumiGest> sumigestores, IMxDocument pMXDoc)
@@ -130,7 +130,7 @@ namespace RenmeVel.Logica
         public static void Borrar(TipoSumiGest tipoSumiGest, IMxDocument pMXDoc)
         {
             RenmeVel.DAO.TiposSumiGests tipoSumiGestsDAL = new RenmeVel.DAO.TiposSumiGests(pMXDoc);
-            tipoSumiGestsDAL.Borrar(tipoSumiGest); ;
+            tipoSumiGestsDAL.Borrar(tipoSumiGest);
         }
 
         public static void Borrar(System.Collections.Generic.IEnumerable<TipoSumiGest> tiposSumiGests, IMxDocument pMXDoc)
@@ -200,7 +200,7 @@ namespace RenmeVel.Logica
         public static void Borrar(Incidencia incidencia, IMxDocument pMXDoc)
         {
             RenmeVel.DAO.Incidencias incidenciasDAL = new RenmeVel.DAO.Incidencias(pMXDoc);
-            incidenciasDAL.Borrar(incidencia); ;
+            incidenciasDAL.Borrar(incidencia);
         }
 
         public static void Borrar(System.Collections.Generic.IEnumerable<Incidencia> incidencias, IMxDocument pMXDoc)
@@ -280,7 +280,7 @@ namespace RenmeVel.Logica
         public static void Borrar(ElementoSumiGest elementoSumiGest, IMxDocument pMXDoc)
         {
             RenmeVel.DAO.ElementosSumiGestores elementosSumiGestoresDAL = new RenmeVel.DAO.ElementosSumiGestores(pMXDoc);
-            elementosSumiGestoresDAL.Borrar(elementoSumiGest); ;
+            elementosSumiGestoresDAL.Borrar(elementoSumiGest);
         }
 
         public static void Borrar(System.Collections.Generic.IEnumerable<ElementoSumiGest> elementosSumiGestores, IMxDocument pMXDoc)
@@ -369,7 +369,7 @@ namespace RenmeVel.Logica
         public static void Borrar(Expediente expediente, IMxDocument pMXDoc)
         {
             RenmeVel.DAO.Expedientes expedientesDAL = new RenmeVel.DAO.Expedientes(pMXDoc);
-            expedientesDAL.Borrar(expediente); ;
+            expedientesDAL.Borrar(expediente);
         }
 
         public static void Borrar(System.Collections.Generic.IEnumerable<Expediente> expedientes, IMxDocument pMXDoc)
@@ -449,7 +449,7 @@ namespace RenmeVel.Logica
         public static void Borrar(TipoRed tipoRed, IMxDocument pMXDoc)
         {
             RenmeVel.DAO.TiposRedes tipoRedesDAL = new RenmeVel.DAO.TiposRedes(pMXDoc);
-            tipoRedesDAL.Borrar(tipoRed); ;
+            tipoRedesDAL.Borrar(tipoRed);
         }
 
         public static void Borrar(System.Collections.Generic.IEnumerable<TipoRed> tiposRedes, IMxDocument pMXDoc)
@@ -513,7 +513,7 @@ namespace RenmeVel.Logica
         public static void Borrar(Estado estado, IMxDocument pMXDoc)
         {
             RenmeVel.DAO.Estados estadosDAL = new RenmeVel.DAO.Estados(pMXDoc);
-            estadosDAL.Borrar(estado); ;
+            estadosDAL.Borrar(estado);
         }
 
         public static void Borrar(System.Collections.Generic.IEnumerable<Estado> estados, IMxDocument pMXDoc)
@@ -588,7 +588,7 @@ namespace RenmeVel.Logica
         public static void Borrar(ElementoIncidencia elementoIncidencia, IMxDocument pMXDoc)
         {
             RenmeVel.DAO.ElementosIncidencias elementosIncidenciasDAL = new RenmeVel.DAO.ElementosIncidencias(pMXDoc);
-            elementosIncidenciasDAL.Borrar(elementoIncidencia); ;
+            elementosIncidenciasDAL.Borrar(elementoIncidencia);
         }
 
         public static void Borrar(System.Collections.Generic.IEnumerable<ElementoIncidencia> elementosIncidencias, IMxDocument pMXDoc)

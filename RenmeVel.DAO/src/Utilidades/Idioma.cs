@@ -65,7 +65,7 @@ namespace RenmeVel.DAO.Utilidades
             CargarIdioma();
             
             string strKey = "";
-            System.Windows.Forms.Control ctlObjeto = null; ;
+            System.Windows.Forms.Control ctlObjeto = null;
             System.Windows.Forms.Control ctlObjetoContenedor = null;
             UltraButton ultraButton = null;
 
