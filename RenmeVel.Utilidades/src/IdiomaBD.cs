@@ -92,7 +92,7 @@ namespace RenmeVel.Utilidades
                     }
                     if (oChildControl.HasChildren)
                     {
-                        oChildControlDevolver = oChildControl as Control;
+                        oChildControlDevolver = oChildControl;
                         foreach (Control oCP in oChildControlDevolver.Controls)
                         {
                             IdiomaBD.Traduce(oForm, oTooltTip, oCP);
