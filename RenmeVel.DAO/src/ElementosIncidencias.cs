@@ -1,6 +1,5 @@
 using System;
 using System.Text;
-using System.Runtime.InteropServices;
 using ESRI.ArcGIS.Geodatabase;
 using RenmeVel.DAO.Utilidades;
 using RenmeVel.Negocio;
@@ -158,8 +157,7 @@ namespace RenmeVel.DAO
                         PRow.Delete();
 
                     }//end-if
-                    if (Marshal.IsComObject(PCursor)) Marshal.ReleaseComObject(PCursor);
-                    PCursor = null;
+                    Edicion.LiberarCursor(ref PCursor);
 
                     WkspcEdit.StopEditOperation();
 
@@ -221,8 +219,7 @@ namespace RenmeVel.DAO
                         PRow = PCursor.NextRow();
                     }//end-while
 
-                    if (Marshal.IsComObject(PCursor)) Marshal.ReleaseComObject(PCursor);
-                    PCursor = null;
+                    Edicion.LiberarCursor(ref PCursor);
                 }//end-if
 
                 return listaElementosIncidencias;
@@ -268,8 +265,7 @@ namespace RenmeVel.DAO
 
                     }//end-if
 
-                    if (Marshal.IsComObject(PCursor)) Marshal.ReleaseComObject(PCursor);
-                    PCursor = null;
+                    Edicion.LiberarCursor(ref PCursor);
 
 
                 }//end-if
@@ -325,8 +321,7 @@ namespace RenmeVel.DAO
                         PRow = PCursor.NextRow();
                     }//end-while
 
-                    if (Marshal.IsComObject(PCursor)) Marshal.ReleaseComObject(PCursor);
-                    PCursor = null;
+                    Edicion.LiberarCursor(ref PCursor);
                 }//end-if
 
                 return oListaElementos;
@@ -381,8 +376,7 @@ namespace RenmeVel.DAO
                         PRow = PCursor.NextRow();
                     }//end-while
 
-                    if (Marshal.IsComObject(PCursor)) Marshal.ReleaseComObject(PCursor);
-                    PCursor = null;
+                    Edicion.LiberarCursor(ref PCursor);
                 }//end-if
 
                 return listaElementosIncidencia;

@@ -1,7 +1,6 @@
 using System;
 using System.Globalization;
 using System.Text;
-using System.Runtime.InteropServices;
 using ESRI.ArcGIS.Geodatabase;
 using RenmeVel.DAO.Utilidades;
 using RenmeVel.Negocio;
@@ -180,8 +179,7 @@ namespace RenmeVel.DAO
                     }
 
                     //Dissolve the cursor
-                    if (Marshal.IsComObject(PCursor)) Marshal.ReleaseComObject(PCursor);
-                    PCursor = null;
+                    Edicion.LiberarCursor(ref PCursor);
 
                     WkspcEdit.StopEditOperation();
 
@@ -247,8 +245,7 @@ namespace RenmeVel.DAO
                         }
                     }
                     //Dissolve the cursor.
-                    if (Marshal.IsComObject(PCursor)) Marshal.ReleaseComObject(PCursor);
-                    PCursor = null;
+                    Edicion.LiberarCursor(ref PCursor);
                 }
                 return elementosSumiGest;
             }
@@ -294,8 +291,7 @@ namespace RenmeVel.DAO
                         elementoSumiGest.IdElem = Convert.ToDouble(PRow.get_Value(PRow.Fields.FindField("ID_ELEM")),CultureInfo.InvariantCulture);
                     }
                     //Dissolve the cursor.
-                    if (Marshal.IsComObject(PCursor)) Marshal.ReleaseComObject(PCursor);
-                    PCursor = null;
+                    Edicion.LiberarCursor(ref PCursor);
                 }
                 return elementoSumiGest;
             }
@@ -351,8 +347,7 @@ namespace RenmeVel.DAO
                         }
                     }
                     //Dissolve the cursor.
-                    if (Marshal.IsComObject(PCursor)) Marshal.ReleaseComObject(PCursor);
-                    PCursor = null;
+                    Edicion.LiberarCursor(ref PCursor);
                 }
                 return elementosSumiGest;
             }
@@ -407,8 +402,7 @@ namespace RenmeVel.DAO
                         }
                     }
                     //Dissolve the cursor.
-                    if (Marshal.IsComObject(PCursor)) Marshal.ReleaseComObject(PCursor);
-                    PCursor = null;
+                    Edicion.LiberarCursor(ref PCursor);
                 }
                 return elementosSumiGest;
             }

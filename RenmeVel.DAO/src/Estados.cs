@@ -1,7 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Globalization;
-using System.Runtime.InteropServices;
 
 using ESRI.ArcGIS.Geodatabase;
 using ESRI.ArcGIS.ArcMapUI;
@@ -161,8 +160,7 @@ namespace RenmeVel.DAO
                         PRow.Store();
                     }
                     //libero memoria
-                    if (Marshal.IsComObject(PCursor)) Marshal.ReleaseComObject(PCursor);
-                    PCursor = null;
+                    Edicion.LiberarCursor(ref PCursor);
 
                     //Finalizar transacción (Transacciones de SIGdb pag 123)
                     WkspcEdit.StopEditOperation();
@@ -222,8 +220,7 @@ namespace RenmeVel.DAO
                         PRow.Delete();
                     }
                     //libero memoria
-                    if (Marshal.IsComObject(PCursor)) Marshal.ReleaseComObject(PCursor);
-                    PCursor = null;
+                    Edicion.LiberarCursor(ref PCursor);
 
                     //Finalizar transacción (Transacciones de SIGdb pag 123)
                     WkspcEdit.StopEditOperation();
@@ -289,8 +286,7 @@ namespace RenmeVel.DAO
                     }
 
                     //libero memoria
-                    if (Marshal.IsComObject(PCursor)) Marshal.ReleaseComObject(PCursor);
-                    PCursor = null;
+                    Edicion.LiberarCursor(ref PCursor);
                 }
 
                 return enumEstado;
@@ -333,8 +329,7 @@ namespace RenmeVel.DAO
                     }
 
                     //libero memoria
-                    if (Marshal.IsComObject(PCursor)) Marshal.ReleaseComObject(PCursor);
-                    PCursor = null;
+                    Edicion.LiberarCursor(ref PCursor);
                 }
 
                 return miEstado;

@@ -1,7 +1,6 @@
 using System;
 using System.Globalization;
 using System.Text;
-using System.Runtime.InteropServices;
 using ESRI.ArcGIS.Geodatabase;
 using RenmeVel.DAO.Utilidades;
 using ESRI.ArcGIS.ArcMapUI;
@@ -217,8 +216,7 @@ namespace RenmeVel.DAO
                     }
 
                     //Dissolve the cursor
-                    if (Marshal.IsComObject(PCursor)) Marshal.ReleaseComObject(PCursor);
-                    PCursor = null;
+                    Edicion.LiberarCursor(ref PCursor);
 
                     // Closes the edit operation before a possible StopEditing. The same order is
                     // used in every editing method.
@@ -278,8 +276,7 @@ namespace RenmeVel.DAO
                     }
 
                     //Dissolve the cursor
-                    if (Marshal.IsComObject(PCursor)) Marshal.ReleaseComObject(PCursor);
-                    PCursor = null;
+                    Edicion.LiberarCursor(ref PCursor);
 
                     WkspcEdit.StopEditOperation();
 
@@ -355,8 +352,7 @@ namespace RenmeVel.DAO
                         }
                     }
                     //Dissolve the cursor.
-                    if (Marshal.IsComObject(PCursor)) Marshal.ReleaseComObject(PCursor);
-                    PCursor = null;
+                    Edicion.LiberarCursor(ref PCursor);
                 }
                 return expedientes;
             }
@@ -411,8 +407,7 @@ namespace RenmeVel.DAO
                     }
 
                     //Dissolve the cursor.
-                    if (Marshal.IsComObject(PCursor)) Marshal.ReleaseComObject(PCursor);
-                    PCursor = null;
+                    Edicion.LiberarCursor(ref PCursor);
                 }
                 return expediente;
             }
@@ -452,8 +447,7 @@ namespace RenmeVel.DAO
                     }
 
                     //Dissolve the cursor.
-                    if (Marshal.IsComObject(PCursor)) Marshal.ReleaseComObject(PCursor);
-                    PCursor = null;
+                    Edicion.LiberarCursor(ref PCursor);
                 }
                 return existeCodigoExpediente;
             }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.ObjectModel;
-using System.Runtime.InteropServices;
 
 using ESRI.ArcGIS.Geodatabase;
 using ESRI.ArcGIS.ArcMapUI;
@@ -106,8 +105,7 @@ namespace RenmeVel.DAO
                         // and get the same number.
                         incidencia.IdInci = Int32.Parse(pDataStat.Statistics.Maximum.ToString(System.Globalization.CultureInfo.InvariantCulture), System.Globalization.CultureInfo.InvariantCulture) + 1;
                     }
-                    if (Marshal.IsComObject(PCursor)) Marshal.ReleaseComObject(PCursor);
-                    PCursor = null;
+                    Edicion.LiberarCursor(ref PCursor);
                     // The number is written to the row and also kept in the returned object so the
                     // caller learns the assigned code.
                     PRow.set_Value(PRow.Fields.FindField("ID_INCI"), incidencia.IdInci);
@@ -217,8 +215,7 @@ namespace RenmeVel.DAO
                         PRow.set_Value(PRow.Fields.FindField("OBSERVACIONES"), incidencia.Observaciones);
                         PRow.Store();
                     }
-                    if (Marshal.IsComObject(PCursor)) Marshal.ReleaseComObject(PCursor);
-                    PCursor = null;
+                    Edicion.LiberarCursor(ref PCursor);
 
                     WkspcEdit.StopEditOperation();
                     if (AbroEdicion == true)
@@ -265,8 +262,7 @@ namespace RenmeVel.DAO
                     {
                         PRow.Delete();
                     }
-                    if (Marshal.IsComObject(PCursor)) Marshal.ReleaseComObject(PCursor);
-                    PCursor = null;
+                    Edicion.LiberarCursor(ref PCursor);
 
                     WkspcEdit.StopEditOperation();
                     if (AbroEdicion == true)
@@ -337,8 +333,7 @@ namespace RenmeVel.DAO
                         coIncidencias.Add(incidencia);
                         PRow = PCursor.NextRow();
                     }
-                    if (Marshal.IsComObject(PCursor)) Marshal.ReleaseComObject(PCursor);
-                    PCursor = null;
+                    Edicion.LiberarCursor(ref PCursor);
                 }
 
                 return coIncidencias;
@@ -394,8 +389,7 @@ namespace RenmeVel.DAO
                         incidencia.Estado = PRow.get_Value(PRow.Fields.FindField("ESTADO")).ToString();
                         incidencia.Observaciones = PRow.get_Value(PRow.Fields.FindField("OBSERVACIONES")).ToString();
                     }
-                    if (Marshal.IsComObject(PCursor)) Marshal.ReleaseComObject(PCursor);
-                    PCursor = null;
+                    Edicion.LiberarCursor(ref PCursor);
                 }
 
                 return incidencia;

@@ -1,6 +1,5 @@
 using System;
 using System.Text;
-using System.Runtime.InteropServices;
 using ESRI.ArcGIS.Geodatabase;
 using RenmeVel.DAO.Utilidades;
 using RenmeVel.Negocio;
@@ -133,8 +132,7 @@ namespace RenmeVel.DAO
                         // as "41" parses to 41 and becomes 42.
                         sumiGest.IdSumigest= int.Parse(pDataStat.Statistics.Maximum.ToString(System.Globalization.CultureInfo.InvariantCulture), System.Globalization.CultureInfo.InvariantCulture) + 1;
                     }//end-else
-                    if (Marshal.IsComObject(PCursor)) Marshal.ReleaseComObject(PCursor);
-                    PCursor = null;
+                    Edicion.LiberarCursor(ref PCursor);
 
 					// Fields are located by name on every call; a field name missing from the
 					// table yields an index of -1 and set_Value fails.
@@ -218,8 +216,7 @@ namespace RenmeVel.DAO
                         PRow.Store();
                     }//end-if
                     //Eliminando el cursor
-                    if (Marshal.IsComObject(PCursor)) Marshal.ReleaseComObject(PCursor);
-                    PCursor = null;
+                    Edicion.LiberarCursor(ref PCursor);
                     WkspcEdit.StopEditOperation();
 
                     if (AbroEdicion )
@@ -273,8 +270,7 @@ namespace RenmeVel.DAO
                         PRow.Delete();
                     }//end-if
 
-                    if (Marshal.IsComObject(PCursor)) Marshal.ReleaseComObject(PCursor);
-                    PCursor = null;
+                    Edicion.LiberarCursor(ref PCursor);
 
                     WkspcEdit.StopEditOperation();
 
@@ -338,8 +334,7 @@ namespace RenmeVel.DAO
                         PRow = PCursor.NextRow();
                     }//end-while
 
-                    if (Marshal.IsComObject(PCursor)) Marshal.ReleaseComObject(PCursor);
-                    PCursor = null;
+                    Edicion.LiberarCursor(ref PCursor);
 
                 }//end-if
 
@@ -388,8 +383,7 @@ namespace RenmeVel.DAO
 
                     }//end-if
 
-                    if (Marshal.IsComObject(PCursor)) Marshal.ReleaseComObject(PCursor);
-                    PCursor = null;
+                    Edicion.LiberarCursor(ref PCursor);
 
                 }//end-if
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Globalization;
-using System.Runtime.InteropServices;
 
 using ESRI.ArcGIS.Geodatabase;
 using ESRI.ArcGIS.ArcMapUI;
@@ -167,8 +166,7 @@ namespace RenmeVel.DAO
                         PRow.Store();
                     }
                     //libero memoria
-                    if (Marshal.IsComObject(PCursor)) Marshal.ReleaseComObject(PCursor);
-                    PCursor = null;
+                    Edicion.LiberarCursor(ref PCursor);
 
                     //Finalizar transacción (Transacciones de SIGdb pag 123)
                     WkspcEdit.StopEditOperation();
@@ -230,8 +228,7 @@ namespace RenmeVel.DAO
                         PRow.Delete();
                     }
                     //libero memoria
-                    if (Marshal.IsComObject(PCursor)) Marshal.ReleaseComObject(PCursor);
-                    PCursor = null;
+                    Edicion.LiberarCursor(ref PCursor);
 
                     //Finalizar transacción (Transacciones de SIGdb pag 123)
                     WkspcEdit.StopEditOperation();
@@ -300,8 +297,7 @@ namespace RenmeVel.DAO
                     }
 
                     //libero memoria
-                    if (Marshal.IsComObject(PCursor)) Marshal.ReleaseComObject(PCursor);
-                    PCursor = null;
+                    Edicion.LiberarCursor(ref PCursor);
                 }
 
                 return enumTipoRed;
@@ -346,8 +342,7 @@ namespace RenmeVel.DAO
                     }
 
                     //libero memoria
-                    if (Marshal.IsComObject(PCursor)) Marshal.ReleaseComObject(PCursor);
-                    PCursor = null;
+                    Edicion.LiberarCursor(ref PCursor);
                 }
 
                 return miTipoRed;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.ObjectModel;
-using System.Runtime.InteropServices;
 using ESRI.ArcGIS.Geodatabase;
 
 using RenmeVel.Negocio;
@@ -122,8 +121,7 @@ namespace RenmeVel.DAO
                         PRow.set_Value(PRow.Fields.FindField("DESCRIPCION"), tipoSumiGest.Descripcion);
                         PRow.Store();
                     }
-                    if (Marshal.IsComObject(PCursor)) Marshal.ReleaseComObject(PCursor);
-                    PCursor = null;
+                    Edicion.LiberarCursor(ref PCursor);
 
                     WkspcEdit.StopEditOperation();
                     if (AbroEdicion == true)
@@ -171,8 +169,7 @@ namespace RenmeVel.DAO
                     {
                         PRow.Delete();
                     }
-                    if (Marshal.IsComObject(PCursor)) Marshal.ReleaseComObject(PCursor);
-                    PCursor = null;
+                    Edicion.LiberarCursor(ref PCursor);
 
                     WkspcEdit.StopEditOperation();
                     if (AbroEdicion == true)
@@ -220,8 +217,7 @@ namespace RenmeVel.DAO
                         coTiposSumiGest.Add(tipoSumiGest);
                         PRow = PCursor.NextRow();
                     }
-                    if (Marshal.IsComObject(PCursor)) Marshal.ReleaseComObject(PCursor);
-                    PCursor = null;
+                    Edicion.LiberarCursor(ref PCursor);
                 }
 
                 return coTiposSumiGest;
@@ -258,8 +254,7 @@ namespace RenmeVel.DAO
                         tipoSumiGest.ObjectId = Int32.Parse(PRow.get_Value(PRow.Fields.FindField("OBJECTID")).ToString(), System.Globalization.CultureInfo.InvariantCulture);
                         tipoSumiGest.Descripcion = PRow.get_Value(PRow.Fields.FindField("DESCRIPCION")).ToString();
                     }
-                    if (Marshal.IsComObject(PCursor)) Marshal.ReleaseComObject(PCursor);
-                    PCursor = null;
+                    Edicion.LiberarCursor(ref PCursor);
                 }
 
                 return tipoSumiGest;

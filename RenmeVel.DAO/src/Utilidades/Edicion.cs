@@ -4,7 +4,8 @@ using ESRI.ArcGIS.Geodatabase;
 namespace RenmeVel.DAO.Utilidades
 {
     /// <summary>
-    /// Lo que las clases de acceso a datos dejan en orden cuando falla una llamada.
+    /// Lo que las clases de acceso a datos dejan en orden: el cursor de cada llamada y, cuando una
+    /// llamada falla, la edición.
     /// </summary>
     internal static class Edicion
     {
